@@ -1,0 +1,155 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Lantavik.ZombieGame
+{
+    /// <summary>
+    /// Reward-video popup. While it is open, game time is frozen, so its tweens run on unscaled
+    /// time.
+    /// </summary>
+    public class ModalVideo : MonoBehaviour
+    {
+        public PlayerCoinsPanel panelCoins;
+        public Text videoCoinsText;
+
+        public bool isOpen;
+        public bool closeOnEsc = true;
+
+        [SerializeField] public GameObject bgImage;
+        [SerializeField] public RectTransform popupRect;
+        [SerializeField] public float time = 0.25f;
+
+        public GameObject contentMobile;
+        public GameObject contentWeb;
+
+        public UnityEvent onShow;
+        public UnityEvent onHide;
+
+        [Header("Do not set --------")]
+
+        public GameManager gameManager;
+
+        private Tween scaleTween;
+
+        private void Awake()
+        {
+            gameManager = GameManager.instance;
+        }
+
+        protected void Start()
+        {
+            if (videoCoinsText != null)
+            {
+                // The label's own text is the format template, and {0} receives
+                // getMoreCoinsAmount.
+                videoCoinsText.text = string.Format(videoCoinsText.text, panelCoins.getMoreCoinsAmount);
+            }
+
+            // Starts hidden at zero scale. ShowModal grows it to full size.
+            popupRect.localScale = new Vector3(0, 0, 0);
+            bgImage.SetActive(isOpen);
+        }
+
+        public void OpenModal()
+        {
+            // This path always shows the mobile content and hides the web content.
+            contentMobile.SetActive(true);
+            contentWeb.SetActive(false);
+
+            if (videoCoinsText != null)
+            {
+                videoCoinsText.text = string.Format(videoCoinsText.text, panelCoins.getMoreCoinsAmount);
+            }
+
+            ShowModal();
+        }
+
+        public void CloseModal()
+        {
+            gameManager.audioManager.PlaySoundButton();
+
+            HideModal();
+        }
+
+        public void OnGetCoinsVideoClick()
+        {
+            gameManager.audioManager.PlaySoundButton();
+
+            if (Ads.IsRewardedVideoAvailable())
+            {
+                Ads.ShowRewardedVideoAd(OnAddCoinsVideoToUserOK);
+            }
+            else
+            {
+                // With no rewarded video ready, the click just closes the popup.
+                CloseModal();
+            }
+        }
+
+        protected void OnAddCoinsVideoToUserOK()
+        {
+            // Closing first restores the time scale to 1 before the coins animate.
+            CloseModal();
+
+            // StartCoroutine runs up to its first yield at once, so the first coin of this run
+            // spawns at the popup. The reset on the next line applies to later coins.
+            panelCoins.SetCoinsOriginTransform(popupRect);
+            panelCoins.DoAddMoreCoins();
+            panelCoins.SetCoinsOriginTransform();
+        }
+
+        private void ShowModal(bool invokeOnComplete = true)
+        {
+            // With the time scale at zero, the tweens need SetUpdate(true) or they would never
+            // advance.
+            Time.timeScale = 0;
+
+            // Calls made during a running scale tween, or while already open, are dropped.
+            if ((scaleTween != null && scaleTween.IsPlaying()) || isOpen)
+            {
+                return;
+            }
+
+            isOpen = true;
+            bgImage.gameObject.SetActive(isOpen);
+
+            gameManager.audioManager.PlaySound("modalOpen");
+
+            scaleTween = popupRect.DOScale(Vector3.one, time);
+            scaleTween.OnComplete(() =>
+            {
+                if (invokeOnComplete)
+                    onShow.Invoke();
+            }).SetUpdate(true);
+        }
+
+        private void HideModal(bool invokeOnComplete = true)
+        {
+            Time.timeScale = 1;
+
+            if ((scaleTween != null && scaleTween.IsPlaying()) || !isOpen)
+            {
+                return;
+            }
+
+            isOpen = false;
+            bgImage.gameObject.SetActive(isOpen);
+            scaleTween = popupRect.DOScale(Vector3.zero, time);
+            scaleTween.OnComplete(() =>
+            {
+                if (invokeOnComplete)
+                    onHide.Invoke();
+            }).SetUpdate(true);
+        }
+
+		public void OnPlayStoreClick() {
+			CUtils.OpenUrl (gameManager.gameConfig.gameUrlPlayStore);
+		}
+
+		public void OnAppStoreClick() {
+			CUtils.OpenUrl (gameManager.gameConfig.gameUrlAppStore);
+		}
+    }
+}
