@@ -11,6 +11,14 @@ public class AudioManager : MonoBehaviour
     private GameManager gameManager;
     public bool debug = false;
 
+    /// <summary>
+    /// Theme channels; the main music and the end-of-round music share the Dungeon channel.
+    /// </summary>
+    public static class ChannelThemes
+    {
+        public const int Dungeon = 0;
+    }
+
     public AudioManagerClip[] soundClips;
     public AudioManagerClip[] themeClips;
 
@@ -243,7 +251,7 @@ public class AudioManager : MonoBehaviour
     /// A different theme playing on the channel is faded out first, then the new one starts; the
     /// same theme already playing is left alone. A null name just stops the channel.
     /// </summary>
-    public void PlayThemeInChannel(string soundName, int channel)
+    public void PlayThemeInChannel(string soundName, int channel = ChannelThemes.Dungeon)
     {
         AudioManagerClip clip = GetThemePlayingInChannel(channel);
 

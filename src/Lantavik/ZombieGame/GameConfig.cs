@@ -6,7 +6,6 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using Vevo;
 
 namespace Lantavik.ZombieGame
 {

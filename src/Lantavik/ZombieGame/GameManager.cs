@@ -29,7 +29,7 @@ namespace Lantavik.ZombieGame
         public GamePlayManager gameplayManager;
 
         [HideInInspector]
-        public LeChuckAPI lechuck;
+        public LeChuckAPI.LeChuckAPI lechuck;
 
         public string checkConnectionUrl = "https://www.connectivity-check.example/crossdomain.xml";
                
@@ -103,7 +103,7 @@ namespace Lantavik.ZombieGame
         {
             if (lechuck == null)
             {
-                lechuck = LeChuckAPI.getInstance();
+                lechuck = LeChuckAPI.LeChuckAPI.getInstance();
 
                 lechuck.api.getDemoUserInSimulationMode = false;
 

@@ -333,7 +333,7 @@ namespace Lantavik.ZombieGame
 				// Achievement check, flush and online stat upload happen only in Normal mode with
 				// a gameplay manager; outside it the unlocked list is saved without them.
 				if (gameManager.gameplayManager != null && 
-				    gameManager.gameplayManager.strategy.strategyType == GameManager.GameModeType.Normal)
+				    gameManager.gameplayManager.strategy.strategyType == GamePlayStrategy.GamePlayStrategyType.Normal)
 				{
 					gameManager.achievementsManager.CheckAchievementsCompletionByStatName("playerBestUnlockedAvatar");
 				
