@@ -76,7 +76,11 @@ namespace Host
             Build.UnscaledAnimator(loaderObject);
             Loader loader = loaderObject.AddComponent<Loader>();
             loader.content = Build.Ui("LoaderContent", loaderObject.transform);
+            Build.Image("LoaderBackground", loader.content.transform).gameObject.AddComponent<SetImageColor>().color = new Color(0f, 0f, 0f, 0.8f);
             Build.Label("LoaderText", loader.content.transform, "LOADING...");
+            GameObject loaderZombie = Build.Ui("LoaderZombie", loader.content.transform);
+            Build.UnscaledAnimator(loaderZombie);
+            loaderZombie.AddComponent<AnimatorUpdate>();
 
             GameObject boot = Build.Obj("Boot");
             boot.AddComponent<BootScene>().enableGameObjectOnStart = Build.Label("BootSplash", boot.transform, "UNDEAD MERGE").gameObject;

@@ -123,7 +123,9 @@ public class Animation2D : MonoBehaviour
         int startFrame = currentFrame;
         timer += Time.deltaTime;
 
-        while (timer >= frameTime)
+        // The small tolerance keeps float sums of frame times (e.g. five 1/60 s frames at 12 fps)
+        // from lagging a frame behind.
+        while (timer + 0.00001f >= frameTime)
         {
             timer -= frameTime;
 

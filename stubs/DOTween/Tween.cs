@@ -129,8 +129,9 @@ namespace DG.Tweening
 
         /// <summary>
         /// Stops the tween where it is; with complete, first jumps to the end and fires OnComplete.
+        /// Called through TweenExtensions.Kill, which (as in DOTween) takes a null tween.
         /// </summary>
-        public void Kill(bool complete = false)
+        internal void DoKill(bool complete)
         {
             if (killed)
             {
@@ -361,6 +362,17 @@ namespace DG.Tweening
             }
             tweens.Clear();
             Random = new System.Random(ShakeSeed);
+        }
+    }
+
+    /// <summary>
+    /// DOTween's TweenExtensions.Kill: an extension, so a null tween is ignored.
+    /// </summary>
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            t?.DoKill(complete);
         }
     }
 }

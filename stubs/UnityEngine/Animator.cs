@@ -51,7 +51,7 @@ namespace UnityEngine
 
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         [NonSerialized] readonly List<string> pendingTriggers = new List<string>();
-        [NonSerialized] readonly List<(string method, string argument, float at)> scheduled = new List<(string, string, float)>();
+        [NonSerialized] readonly List<(string state, string method, string argument, float at)> scheduled = new List<(string, string, string, float)>();
         [NonSerialized] float clock;
         [NonSerialized] string state = string.Empty;
 
@@ -126,14 +126,15 @@ namespace UnityEngine
             {
                 foreach (var e in list)
                 {
-                    scheduled.Add((e.method, e.argument, clock + e.delay));
+                    scheduled.Add((stateName, e.method, e.argument, clock + e.delay));
                 }
             }
         }
 
         /// <summary>
         /// Takes the pending triggers, then advances the clock by deltaTime and sends the clip
-        /// events that came due, in time order.
+        /// events that came due, in time order. A trigger for the state still playing its clip
+        /// is used up without effect: there is no transition from a state to itself.
         /// </summary>
         public void Update(float deltaTime)
         {
@@ -142,7 +143,10 @@ namespace UnityEngine
                 string trigger = pendingTriggers[0];
                 pendingTriggers.RemoveAt(0);
                 parameters[trigger] = false;
-                Enter(trigger);
+                if (state != trigger || !scheduled.Any(e => e.state == trigger))
+                {
+                    Enter(trigger);
+                }
             }
             clock += deltaTime;
             while (true)

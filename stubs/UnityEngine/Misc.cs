@@ -124,7 +124,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Reads file:// and http(s) URLs for real, off the loop; error is set on failure.
+    /// Reads file:// and http(s) URLs for real, error set on failure: a local file at once (as a
+    /// frame would take no longer), the web off the loop, so simulated time doesn't outrun a file read.
     /// </summary>
     public class WWW : CustomYieldInstruction
     {
@@ -133,7 +134,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            download = Task.Run(() => Read(url));
+            download = new Uri(url).IsFile ? Read(url) : Task.Run(() => Read(url));
         }
 
         static async Task<string> Read(string url)
@@ -141,7 +142,7 @@ namespace UnityEngine
             var uri = new Uri(url);
             if (uri.IsFile)
             {
-                return await File.ReadAllTextAsync(uri.LocalPath);
+                return File.ReadAllText(uri.LocalPath);
             }
             using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
             return await client.GetStringAsync(uri);

@@ -112,7 +112,13 @@ namespace Lantavik.ZombieGame
             // flag here.
             if (gamePlayStrategy.CanMove(false))
             {
-                gamePlayStrategy.Move(movement, false);
+                // A fresh movement of the arrow's type: the arrow's own one is marked simulated by
+                // the end-of-game checks and would keep the counters of earlier taps.
+                Movement tapMovement = movement.type == Movement.Type.Top ? Movement.Top()
+                    : movement.type == Movement.Type.Bottom ? Movement.Bottom()
+                    : movement.type == Movement.Type.Left ? Movement.Left()
+                    : Movement.Right();
+                gamePlayStrategy.Move(tapMovement, false);
             }
 
         }

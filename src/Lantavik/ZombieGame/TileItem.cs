@@ -161,7 +161,7 @@ namespace Lantavik.ZombieGame
                 
                 if (tilePieceItem == null)
                 {
-                    futurePieceItem.Remove(null);
+                    futurePieceItem.Remove(tilePieceItem);
                     break;
                 }
             }

@@ -1,0 +1,202 @@
+using System.Linq;
+using System.Reflection;
+using Lantavik.ZombieGame;
+using Xunit;
+
+namespace Tests
+{
+    public class NormalRoundTests : HostTest
+    {
+        static GamePlayStrategy Strategy => GameManager.instance.gameplayManager.strategy;
+
+        static TileItem[] Tiles => Strategy.tileManager.tiles;
+
+        static int Value(int tile) => Tiles[tile].currentPieceItem != null ? Tiles[tile].currentPieceItem.settings.value : 0;
+
+        static int Pieces() => Enumerable.Range(0, 16).Count(t => Value(t) > 0);
+
+        /// <summary>
+        /// Boot, the Normal door, then Play: a round with its opening pieces placed.
+        /// </summary>
+        void PlayRound()
+        {
+            Start();
+            Run("wait 3", "click DoorNormal", "wait 4", "click Play", "wait 3");
+        }
+
+        /// <summary>
+        /// Clears the board and spawns these values (0: none) row by row through the tiles' own spawn.
+        /// </summary>
+        static void Lay(params int[] values)
+        {
+            for (int t = 0; t < 16; t++)
+            {
+                if (Tiles[t].currentPieceItem != null)
+                {
+                    Tiles[t].DestroyTilePieceItem();
+                }
+                if (t < values.Length && values[t] > 0)
+                {
+                    Tiles[t].SpawnTilePieceItem(GameManager.instance.gameConfig.GetTilePieceItemForValue(values[t]));
+                }
+            }
+        }
+
+        [Fact]
+        public void KeysArrowsAndSwipesSlideMergeScoreAndSpawn()
+        {
+            PlayRound();
+            Assert.Equal(7, Pieces());
+
+            Lay(2, 2, 4, 4, 0, 0, 0, 2);
+            Run("key left", "wait 2");
+
+            Assert.Equal(new[] { 4, 8, 2 }, new[] { Value(0), Value(1), Value(4) });
+            Assert.Equal(4, Pieces());
+            Assert.Equal("12", Get("Score.Text.text"));
+            Assert.Equal("12", Get("BestScore.Text.text"));
+
+            Run("tap ArrowRight", "wait 1.5");
+            Assert.Equal(new[] { 4, 8 }, new[] { Value(1), Value(2) });
+
+            Run("swipe -100 -100", "wait 2");
+            Assert.Equal(new[] { 8, 4 }, new[] { Value(14), Value(15) });
+            Assert.Equal(3, Strategy.movements);
+            Assert.Equal("16", Get("Score.Text.text"));
+            Assert.Equal(16, GameManager.instance.gamePlayerPrefs.playerBestPointsNormal);
+        }
+
+        [Fact]
+        public void AMergeStreakUnlocksMarksAndANonMergingMovePaysTheReachedMark()
+        {
+            PlayRound();
+            Lay(2, 2, 4, 4);
+            Run("key left", "wait 2");
+
+            NormalStreakPanel streak = Strategy.normalStreakPanel;
+            Assert.Equal(2, streak.currentAmount);
+            Assert.Equal(new[] { true, false, false, false }, streak.marks.Select(m => m.unlocked));
+            Assert.True(streak.barFill.fillAmount > 0.2f);
+            Assert.Equal(1, Count("[audio] play streak_unlock"));
+
+            Run("key right", "wait 2");
+            Assert.Equal(0, streak.currentAmount);
+            Assert.Equal(5, GameManager.instance.gamePlayerPrefs.playerCoins);
+            Assert.Equal(1, Count("[audio] play streak_collect"));
+            Assert.False(streak.marks[0].unlocked);
+            Assert.Equal("5", Get("CoinsText.Text.text"));
+        }
+
+        [Fact]
+        public void EndFromThePauseMenuOrAFullBoardShowsTheScoreThenRestartAndHome()
+        {
+            PlayRound();
+            Lay(2, 2);
+            Run("key left", "wait 2", "click Pause", "click End", "wait 1");
+
+            Assert.Equal("ShowSubmit", Get("EndPanel.Animator.currentState"));
+            Assert.Equal("4", Get("EndScore.Text.text"));
+
+            Run("click Restart", "wait 1");
+            Assert.Equal(0, Pieces());
+            Assert.Equal("Close", Get("EndPanel.Animator.currentState"));
+
+            Run("click Play", "wait 3");
+            Assert.Equal(7, Pieces());
+            Lay(2, 4, 2, 4, 4, 2, 4, 2, 2, 4, 2, 4, 4, 2, 4, 2);
+            Run("set GamePlay.GamePlayStrategy.score 40", "wait 2");
+
+            Assert.Equal("ShowMenu", Get("EndPanel.Animator.currentState"));
+            Assert.Equal("40", Get("EndScore.Text.text"));
+
+            Run("click Home", "wait 4");
+            Assert.Contains("scene MainMenuScene", Show());
+        }
+
+        [Fact]
+        public void ANameIsCheckedThenABestSubmittedUnderItShowsInTheLeaderboardWithItsRank()
+        {
+            PlayRound();
+            Lay(2, 2, 4, 4);
+            Run("key left", "wait 2", "click Pause", "click End", "wait 1", "type NameField abc", "click Submit");
+
+            Assert.Equal("", Get("NameField.InputField.text"));
+            Assert.Equal("4 LETTERS MIN", Get("NamePlaceholder.Text.text"));
+            Assert.Equal("ShowSubmit", Get("EndPanel.Animator.currentState"));
+
+            Run("type NameField graveyard shift crew", "click Submit", "wait 3");
+            Assert.Equal("GRAVEYARD SHIFT", Get("NameField.InputField.text"));
+            Assert.Equal("ShowMenu", Get("EndPanel.Animator.currentState"));
+            Assert.True(GameManager.instance.gamePlayerPrefs.playerBestScoreNormal.submittedToLeaderboard);
+
+            Run("click Leaderboard", "wait 1");
+            Assert.Equal(new[] { "1", "GRAVEYARD SHIFT", "12" }, new[] { Get("TopRowPosition.Text.text"), Get("TopRowName.Text.text"), Get("TopRowPoints.Text.text") });
+            Assert.Equal("1", Get("MyRankNormalPosition.Text.text"));
+        }
+
+        [Fact]
+        public void OfflineASubmitOnlyShowsSubmittedAndSendsNothing()
+        {
+            PlayRound();
+            Lay(2, 2);
+            Run("set GameManager.GameManager.checkConnectionUrl file:///nonexistent", "key left", "wait 60");
+            Assert.False(GameManager.instance.isNetworkConnected);
+
+            Run("click Pause", "click End", "wait 1", "type NameField ", "click Submit", "wait 1");
+            Assert.Matches("^[A-Z]{7,14}$", Get("NameField.InputField.text"));
+            Assert.Equal("ShowSubmitted", Get("EndPanel.Animator.currentState"));
+
+            Run("wait 2", "click Leaderboard", "wait 1");
+            Assert.Equal("ShowMenu", Get("EndPanel.Animator.currentState"));
+            Assert.False(GameManager.instance.gamePlayerPrefs.playerBestScoreNormal.submittedToLeaderboard);
+            Assert.DoesNotContain("TopRowName", Show());
+        }
+
+        [Fact]
+        public void APieceEntersAnEmptyTileOrOneEqualUpgradeablePieceOnly()
+        {
+            PlayRound();
+            Lay(2, 2, 4, 0, 2048, 2048, 0, 0, 2);
+            MethodInfo can = typeof(GamePlayStrategy).GetMethod("CanPieceBeMoved", BindingFlags.Instance | BindingFlags.NonPublic);
+            bool Can(int from, int to) => (bool)can.Invoke(Strategy, new object[] { Tiles[from].currentPieceItem, Tiles[to] });
+
+            Assert.True(Can(2, 3));
+            Assert.True(Can(1, 0));
+            Assert.False(Can(2, 1));
+            Assert.False(Can(5, 4));
+
+            Tiles[0].futurePieceItem.Add(Tiles[1].currentPieceItem);
+            Tiles[3].futurePieceItem.Add(Tiles[1].currentPieceItem);
+            Assert.False(Can(8, 0));
+            Assert.True(Can(8, 3));
+            Assert.False(Can(2, 3));
+        }
+
+        [Fact]
+        public void PiecesBelowTheTierForTheScoreAreRemovedWithTheirPoints()
+        {
+            PlayRound();
+            Lay(2, 4, 8);
+            Strategy.score = 398;
+            typeof(GamePlayStrategy).GetMethod("DestroyUnavailablePieces", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Strategy, null);
+
+            Assert.Equal(404, Strategy.score);
+            Run("wait 2");
+            Assert.Equal(new[] { 0, 0, 8 }, new[] { Value(0), Value(1), Value(2) });
+        }
+
+        [Fact]
+        public void TheEndPanelOffersAnUnsubmittedBestInPlaceOfALowerScore()
+        {
+            PlayRound();
+            NormalEndGame panel = Strategy.normalEndGamePanel;
+
+            panel.Set(new PlayerScore { score = 10 }, new PlayerScore { score = 500 }, "modenormal");
+            Assert.Equal("500", Get("EndScore.Text.text"));
+            panel.Set(new PlayerScore { score = 10 }, new PlayerScore { score = 500, submittedToLeaderboard = true }, "modenormal");
+            Assert.Equal("10", Get("EndScore.Text.text"));
+            panel.Set(new PlayerScore { score = 600, isBestScore = true }, new PlayerScore { score = 500 }, "modenormal");
+            Assert.Equal("600", Get("EndScore.Text.text"));
+        }
+    }
+}
