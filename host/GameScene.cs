@@ -9,10 +9,10 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// "Game" and "GameSurvival" (the same scene until the survival parts are added): the
-        /// gameplay object with its Animator and clip events, the 4x4 board (Tile00..Tile33, rows
-        /// top to bottom, in child order) and its piece prefab, arrows, camera, streak bar, upgrade
-        /// panel and modals, end panel, pause menu, coins panel and video modal.
+        /// "Game" and "GameSurvival": the gameplay object with its Animator and clip events, the
+        /// 4x4 board (Tile00..Tile33, rows top to bottom, in child order) and its piece prefab,
+        /// arrows, camera, streak bar, upgrade panel and modals, end panel, pause menu, coins panel
+        /// and video modal; GameSurvival has the survival strategy, heart and clock.
         /// </summary>
         static void BuildGame(bool survival)
         {
@@ -29,8 +29,8 @@ namespace Host
                 ("StartGame", "EventGameStarted", null, 0.3f),
                 ("EndGame", "EventGameEnded", null, 0.5f));
             root.AddComponent<GamePlayContainerEvents>();
-            GamePlayStrategy strategy = root.AddComponent<GamePlayStrategy>();
-            strategy.strategyType = GamePlayStrategy.GamePlayStrategyType.Normal;
+            GamePlayStrategy strategy = survival ? root.AddComponent<GamePlayStrategySurvival>() : root.AddComponent<GamePlayStrategy>();
+            strategy.strategyType = survival ? GamePlayStrategy.GamePlayStrategyType.Survival : GamePlayStrategy.GamePlayStrategyType.Normal;
             strategy.gamePlayAnimator = root.GetComponent<Animator>();
             GamePlayManager manager = root.AddComponent<GamePlayManager>();
             manager.strategy = strategy;
@@ -61,6 +61,33 @@ namespace Host
             ModalVideo modal = Build.Ui("ModalVideo", canvas).AddComponent<ModalVideo>();
             strategy.playerCoinsPanel = CoinsPanel(canvas, prefabs, modal);
             VideoModal(modal, strategy.playerCoinsPanel);
+            if (strategy is GamePlayStrategySurvival survivalStrategy)
+            {
+                survivalStrategy.survivalHeart = Heart(canvas);
+                survivalStrategy.survivalClock = Clock(canvas);
+            }
+        }
+
+        static SurvivalHeart Heart(Transform parent)
+        {
+            GameObject go = Build.Ui("SurvivalHeart", parent);
+            SurvivalHeart heart = go.AddComponent<SurvivalHeart>();
+            heart.animator = Build.Animator(go,
+                ("SurvivalHeartHeartbeat", "AnimationEvent", "systole", 0.05f),
+                ("SurvivalHeartHeartbeat", "AnimationEvent", "diastole", 0.25f));
+            heart.movementsAllowed = Build.Label("SurvivalMoves", go.transform, "0");
+            return heart;
+        }
+
+        static SurvivalClock Clock(Transform parent)
+        {
+            GameObject go = Build.Ui("SurvivalClock", parent);
+            SurvivalClock clock = go.AddComponent<SurvivalClock>();
+            clock.pendulo = (RectTransform)Build.Image("ClockPendulum", go.transform, "clock_pendulum").transform;
+            clock.barBG = Build.Image("ClockBarBackground", go.transform, "clock_bar_bg");
+            clock.bar = Build.Image("ClockBar", go.transform, "clock_bar");
+            clock.textAmount = Build.Label("ClockText", go.transform);
+            return clock;
         }
 
         /// <summary>
@@ -176,9 +203,10 @@ namespace Host
 
             GameObject go = Build.Ui("UpgradeModal", parent);
             UpgradeModeModal modal = go.AddComponent<UpgradeModeModal>();
-            modal.animator = Build.UnscaledAnimator(go, ("Open", "OpenCompleted", null, 0.3f));
+            modal.animator = Build.UnscaledAnimator(go, ("Open", "Shown", "True", 0f), ("Open", "OpenCompleted", null, 0.3f), ("Close", "Shown", "False", 0f));
             modal.overlay = (RectTransform)Build.Image("UpgradeOverlay", go.transform).transform;
             modal.container = (RectTransform)Build.Ui("UpgradeModalContainer", go.transform).transform;
+            go.AddComponent<ModalCurves>().shown = new[] { modal.overlay.gameObject, modal.container.gameObject };
             modal.avatar1 = Build.Image("UpgradeAvatarFrom", modal.container);
             modal.avatar2 = Build.Image("UpgradeAvatarTo", modal.container);
             modal.coins = Build.Label("UpgradeCoins", modal.container);
@@ -195,9 +223,10 @@ namespace Host
         {
             GameObject go = Build.Ui("UpgradeEndGameModal", parent);
             UpgradeEndGameModal modal = go.AddComponent<UpgradeEndGameModal>();
-            modal.animator = Build.UnscaledAnimator(go);
+            modal.animator = Build.UnscaledAnimator(go, ("Open", "Shown", "True", 0f), ("Close", "Shown", "False", 0f));
             modal.overlay = (RectTransform)Build.Image("UpgradeEndOverlay", go.transform).transform;
             modal.container = (RectTransform)Build.Ui("UpgradeEndContainer", go.transform).transform;
+            go.AddComponent<ModalCurves>().shown = new[] { modal.overlay.gameObject, modal.container.gameObject };
             Build.Button("UpgradeEndUpgrade", modal.container, modal.DoUpgrade);
             Build.Button("UpgradeEndEnd", modal.container, modal.DoEndGame);
             return modal;
@@ -236,6 +265,24 @@ namespace Host
             Build.Button("End", content, menu.OnEndGameClick);
             Build.Button("Menu", content, menu.OnMenuClick);
             return menu;
+        }
+    }
+
+    /// <summary>
+    /// Stands in for the activation curves of a modal's Open and Close clips, which show and hide
+    /// its overlay and container (the stand-in Animator only sends clip events): the clip event
+    /// Shown("True"/"False"). What the container offers is left to the modal's own code.
+    /// </summary>
+    public class ModalCurves : MonoBehaviour
+    {
+        public GameObject[] shown;
+
+        public void Shown(string active)
+        {
+            foreach (GameObject go in shown)
+            {
+                go.SetActive(active == "True");
+            }
         }
     }
 }

@@ -114,14 +114,14 @@ namespace Lantavik.ZombieGame
             {
                 AudioSource oKSound = GameManager.instance.audioManager
                     .PlaySound("heartbeat_systole");
-                oKSound.pitch = speed;
+                if (oKSound != null) oKSound.pitch = speed;
             }
 
             if (ev == "diastole")
             {
                 AudioSource oKSound = GameManager.instance.audioManager
                     .PlaySound("heartbeat_diastole");
-                oKSound.pitch = speed;
+                if (oKSound != null) oKSound.pitch = speed;
             }
         }
 
