@@ -97,7 +97,7 @@ namespace UnityEngine
 
         static bool IsSerialized(FieldInfo field)
         {
-            if (field.IsNotSerialized || field.IsInitOnly || field.IsLiteral)
+            if (field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsInitOnly || field.IsLiteral)
             {
                 return false;
             }
