@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
+using Lantavik.ZombieGame;
 using UnityEngine;
 using Xunit;
 
@@ -64,6 +65,47 @@ namespace Tests
             Engine.Output = Console.WriteLine;
             File.Delete(PrefsPath);
             Assert.True(exceptions == 0, "The game logged exceptions:\n" + log);
+        }
+    }
+
+    /// <summary>
+    /// A round reached through Boot and a main-menu door, and its board.
+    /// </summary>
+    public abstract class RoundTest : HostTest
+    {
+        protected static GamePlayStrategy Strategy => GameManager.instance.gameplayManager.strategy;
+
+        protected static TileItem[] Tiles => Strategy.tileManager.tiles;
+
+        protected static int Value(int tile) => Tiles[tile].currentPieceItem != null ? Tiles[tile].currentPieceItem.settings.value : 0;
+
+        protected static int Pieces() => Enumerable.Range(0, 16).Count(t => Value(t) > 0);
+
+        /// <summary>
+        /// Boot, a door, then Play and a wait: a round of that door's mode.
+        /// </summary>
+        protected void Play(string door = "DoorNormal", string wait = "wait 3")
+        {
+            Start();
+            Run("wait 3", "click " + door, "wait 4", "click Play", wait);
+        }
+
+        /// <summary>
+        /// Clears the board and spawns these values (0: none) row by row through the tiles' own spawn.
+        /// </summary>
+        protected static void Lay(params int[] values)
+        {
+            for (int t = 0; t < 16; t++)
+            {
+                if (Tiles[t].currentPieceItem != null)
+                {
+                    Tiles[t].DestroyTilePieceItem();
+                }
+                if (t < values.Length && values[t] > 0)
+                {
+                    Tiles[t].SpawnTilePieceItem(GameManager.instance.gameConfig.GetTilePieceItemForValue(values[t]));
+                }
+            }
         }
     }
 }

@@ -5,47 +5,12 @@ using Xunit;
 
 namespace Tests
 {
-    public class NormalRoundTests : HostTest
+    public class NormalRoundTests : RoundTest
     {
-        static GamePlayStrategy Strategy => GameManager.instance.gameplayManager.strategy;
-
-        static TileItem[] Tiles => Strategy.tileManager.tiles;
-
-        static int Value(int tile) => Tiles[tile].currentPieceItem != null ? Tiles[tile].currentPieceItem.settings.value : 0;
-
-        static int Pieces() => Enumerable.Range(0, 16).Count(t => Value(t) > 0);
-
-        /// <summary>
-        /// Boot, the Normal door, then Play: a round with its opening pieces placed.
-        /// </summary>
-        void PlayRound()
-        {
-            Start();
-            Run("wait 3", "click DoorNormal", "wait 4", "click Play", "wait 3");
-        }
-
-        /// <summary>
-        /// Clears the board and spawns these values (0: none) row by row through the tiles' own spawn.
-        /// </summary>
-        static void Lay(params int[] values)
-        {
-            for (int t = 0; t < 16; t++)
-            {
-                if (Tiles[t].currentPieceItem != null)
-                {
-                    Tiles[t].DestroyTilePieceItem();
-                }
-                if (t < values.Length && values[t] > 0)
-                {
-                    Tiles[t].SpawnTilePieceItem(GameManager.instance.gameConfig.GetTilePieceItemForValue(values[t]));
-                }
-            }
-        }
-
         [Fact]
         public void KeysArrowsAndSwipesSlideMergeScoreAndSpawn()
         {
-            PlayRound();
+            Play();
             Assert.Equal(7, Pieces());
 
             Lay(2, 2, 4, 4, 0, 0, 0, 2);
@@ -69,7 +34,7 @@ namespace Tests
         [Fact]
         public void AMergeStreakUnlocksMarksAndANonMergingMovePaysTheReachedMark()
         {
-            PlayRound();
+            Play();
             Lay(2, 2, 4, 4);
             Run("key left", "wait 2");
 
@@ -79,7 +44,7 @@ namespace Tests
             Assert.True(streak.barFill.fillAmount > 0.2f);
             Assert.Equal(1, Count("[audio] play streak_unlock"));
 
-            Run("key right", "wait 2");
+            Run("tap ArrowRight", "wait 2");
             Assert.Equal(0, streak.currentAmount);
             Assert.Equal(5, GameManager.instance.gamePlayerPrefs.playerCoins);
             Assert.Equal(1, Count("[audio] play streak_collect"));
@@ -90,7 +55,7 @@ namespace Tests
         [Fact]
         public void EndFromThePauseMenuOrAFullBoardShowsTheScoreThenRestartAndHome()
         {
-            PlayRound();
+            Play();
             Lay(2, 2);
             Run("key left", "wait 2", "click Pause", "click End", "wait 1");
 
@@ -116,7 +81,7 @@ namespace Tests
         [Fact]
         public void ANameIsCheckedThenABestSubmittedUnderItShowsInTheLeaderboardWithItsRank()
         {
-            PlayRound();
+            Play();
             Lay(2, 2, 4, 4);
             Run("key left", "wait 2", "click Pause", "click End", "wait 1", "type NameField abc", "click Submit");
 
@@ -137,7 +102,7 @@ namespace Tests
         [Fact]
         public void OfflineASubmitOnlyShowsSubmittedAndSendsNothing()
         {
-            PlayRound();
+            Play();
             Lay(2, 2);
             Run("set GameManager.GameManager.checkConnectionUrl file:///nonexistent", "key left", "wait 60");
             Assert.False(GameManager.instance.isNetworkConnected);
@@ -155,7 +120,7 @@ namespace Tests
         [Fact]
         public void APieceEntersAnEmptyTileOrOneEqualUpgradeablePieceOnly()
         {
-            PlayRound();
+            Play();
             Lay(2, 2, 4, 0, 2048, 2048, 0, 0, 2);
             MethodInfo can = typeof(GamePlayStrategy).GetMethod("CanPieceBeMoved", BindingFlags.Instance | BindingFlags.NonPublic);
             bool Can(int from, int to) => (bool)can.Invoke(Strategy, new object[] { Tiles[from].currentPieceItem, Tiles[to] });
@@ -173,9 +138,24 @@ namespace Tests
         }
 
         [Fact]
+        public void APieceDestroyedOnItsWayLeavesItsTileFree()
+        {
+            Play();
+            Lay(2);
+            TilePieceItem piece = Tiles[0].currentPieceItem;
+            Tiles[5].SetFuturePieceItem(piece);
+            piece.DestroyPieceItem();
+            Run("wait 0.1");
+
+            Tiles[5].ClearNullFuturePieceItems();
+
+            Assert.Contains(Tiles[5], Strategy.tileManager.GetFreeTiles());
+        }
+
+        [Fact]
         public void PiecesBelowTheTierForTheScoreAreRemovedWithTheirPoints()
         {
-            PlayRound();
+            Play();
             Lay(2, 4, 8);
             Strategy.score = 398;
             typeof(GamePlayStrategy).GetMethod("DestroyUnavailablePieces", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Strategy, null);
@@ -188,7 +168,7 @@ namespace Tests
         [Fact]
         public void TheEndPanelOffersAnUnsubmittedBestInPlaceOfALowerScore()
         {
-            PlayRound();
+            Play();
             NormalEndGame panel = Strategy.normalEndGamePanel;
 
             panel.Set(new PlayerScore { score = 10 }, new PlayerScore { score = 500 }, "modenormal");

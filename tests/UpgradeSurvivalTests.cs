@@ -5,48 +5,13 @@ using Xunit;
 
 namespace Tests
 {
-    public class UpgradeSurvivalTests : HostTest
+    public class UpgradeSurvivalTests : RoundTest
     {
-        static GamePlayStrategy Strategy => GameManager.instance.gameplayManager.strategy;
-
         static GamePlayStrategySurvival Survival => (GamePlayStrategySurvival)Strategy;
 
         static UpgradeModeModal Modal => Strategy.upgradeModePanel.upgradeModal;
 
         static GamePlayerPrefs Prefs => GameManager.instance.gamePlayerPrefs;
-
-        static TileItem[] Tiles => Strategy.tileManager.tiles;
-
-        static int Value(int tile) => Tiles[tile].currentPieceItem != null ? Tiles[tile].currentPieceItem.settings.value : 0;
-
-        static int Pieces() => Enumerable.Range(0, 16).Count(t => Value(t) > 0);
-
-        /// <summary>
-        /// Boot, a door, then Play and a wait: a round of that door's mode.
-        /// </summary>
-        void Play(string door, string wait = "wait 3")
-        {
-            Start();
-            Run("wait 3", "click " + door, "wait 4", "click Play", wait);
-        }
-
-        /// <summary>
-        /// Clears the board and spawns these values (0: none) row by row through the tiles' own spawn.
-        /// </summary>
-        static void Lay(params int[] values)
-        {
-            for (int t = 0; t < 16; t++)
-            {
-                if (Tiles[t].currentPieceItem != null)
-                {
-                    Tiles[t].DestroyTilePieceItem();
-                }
-                if (t < values.Length && values[t] > 0)
-                {
-                    Tiles[t].SpawnTilePieceItem(GameManager.instance.gameConfig.GetTilePieceItemForValue(values[t]));
-                }
-            }
-        }
 
         [Fact]
         public void ATappedOrHeldPieceIsPaidIntoTheNextTierAndWithNoMoveLeftTheUpgradeIsOffered()
