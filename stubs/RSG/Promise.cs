@@ -1,5 +1,6 @@
 // Stand-in for RSG's C# promises library (RSG.Promise / RSG.IPromise): a non-generic promise
-// with a resolver constructor, Then (plain or chaining another promise) and Catch.
+// with a resolver constructor and Then (plain or chaining another promise); a rejection passes
+// down the chain.
 // Written from the game's calls only.
 using System;
 using System.Collections.Generic;
@@ -13,9 +14,6 @@ namespace RSG
 
         /// <summary>Runs onResolved when this resolves; the returned promise follows the promise it returns.</summary>
         IPromise Then(Func<IPromise> onResolved);
-
-        /// <summary>Runs onRejected when this is rejected; the returned promise resolves after it.</summary>
-        IPromise Catch(Action<Exception> onRejected);
     }
 
     public class Promise : IPromise
@@ -31,17 +29,6 @@ namespace RSG
         private Exception rejection;
         private List<Action> onResolvedHandlers = new List<Action>();
         private List<Action<Exception>> onRejectedHandlers = new List<Action<Exception>>();
-        private bool handled;
-
-        // Promises rejected while nobody had subscribed; those still unhandled at the end of the
-        // frame are logged, so a failure at the end of a chain is not lost silently.
-        private static List<Promise> unhandledRejections = new List<Promise>();
-
-        static Promise()
-        {
-            UnityEngine.Engine.Ticked += (deltaTime, unscaledDeltaTime) => LogUnhandledRejections();
-            UnityEngine.Engine.Resetting += () => unhandledRejections.Clear();
-        }
 
         private Promise()
         {
@@ -80,11 +67,7 @@ namespace RSG
             }
         }
 
-        /// <summary>
-        /// Rejects a pending promise; later calls to resolve or reject are ignored. A rejection
-        /// nobody has subscribed to by the end of the frame (the end of a chain) is logged
-        /// through Debug.LogException.
-        /// </summary>
+        /// <summary>Rejects a pending promise; later calls to resolve or reject are ignored.</summary>
         private void Reject(Exception exception)
         {
             if (state != State.Pending)
@@ -96,10 +79,6 @@ namespace RSG
             List<Action<Exception>> handlers = onRejectedHandlers;
             onResolvedHandlers = new List<Action>();
             onRejectedHandlers = new List<Action<Exception>>();
-            if (!handled)
-            {
-                unhandledRejections.Add(this);
-            }
             foreach (Action<Exception> handler in handlers)
             {
                 handler(rejection);
@@ -147,44 +126,18 @@ namespace RSG
                     {
                         result.Reject(new InvalidOperationException("Then: the handler returned no promise"));
                     }
-                    else if (inner is Promise promise)
-                    {
-                        promise.Subscribe(result.Resolve, result.Reject);
-                    }
                     else
                     {
-                        inner.Then(result.Resolve).Catch(result.Reject);
+                        ((Promise)inner).Subscribe(result.Resolve, result.Reject);
                     }
                 },
                 result.Reject);
             return result;
         }
 
-        public IPromise Catch(Action<Exception> onRejected)
-        {
-            Promise result = new Promise();
-            Subscribe(
-                result.Resolve,
-                exception =>
-                {
-                    try
-                    {
-                        onRejected(exception);
-                    }
-                    catch (Exception e)
-                    {
-                        result.Reject(e);
-                        return;
-                    }
-                    result.Resolve();
-                });
-            return result;
-        }
-
         /// <summary>Runs the matching handler now if settled, otherwise when it settles.</summary>
         private void Subscribe(Action onResolved, Action<Exception> onRejected)
         {
-            handled = true;
             switch (state)
             {
                 case State.Resolved:
@@ -197,23 +150,6 @@ namespace RSG
                     onResolvedHandlers.Add(onResolved);
                     onRejectedHandlers.Add(onRejected);
                     break;
-            }
-        }
-
-        private static void LogUnhandledRejections()
-        {
-            if (unhandledRejections.Count == 0)
-            {
-                return;
-            }
-            List<Promise> rejected = unhandledRejections;
-            unhandledRejections = new List<Promise>();
-            foreach (Promise promise in rejected)
-            {
-                if (!promise.handled)
-                {
-                    UnityEngine.Debug.LogException(promise.rejection);
-                }
             }
         }
     }

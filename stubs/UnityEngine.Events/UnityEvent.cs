@@ -60,16 +60,6 @@ namespace UnityEngine.Events
             m_Calls.Add(call);
         }
 
-        // Removes every runtime call with the same target and method.
-        protected void RemoveCall(Delegate call)
-        {
-            if (call == null || m_Calls == null)
-            {
-                return;
-            }
-            m_Calls.RemoveAll(c => c.Equals(call));
-        }
-
         // Runs each call through dispatch: persistent calls first, then runtime ones, on a snapshot
         // taken before the first call (listeners added or removed meanwhile take effect next time).
         protected void InvokeCalls(Action<Delegate> dispatch)
@@ -116,11 +106,6 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
-        }
-
         // Host-facing: wires a call as the scene file would (survives RemoveAllListeners).
         public void AddPersistentListener(UnityAction call)
         {
@@ -136,24 +121,8 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
-        }
-
-        // Host-facing: wires a call that receives the event's argument, as the scene file would.
-        public void AddPersistentListener(UnityAction<T0> call)
-        {
-            AddPersistentCall(call);
-        }
-
-        // Host-facing: wires a call to a method with no parameters (the scene file can do that too;
-        // the event's argument is then dropped).
+        // Host-facing: wires a call to a method with no parameters, as the scene file can (the
+        // event's argument is then dropped).
         public void AddPersistentListener(UnityAction call)
         {
             AddPersistentCall(call);
@@ -161,17 +130,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            InvokeCalls(call =>
-            {
-                if (call is UnityAction<T0> withArgument)
-                {
-                    withArgument(arg0);
-                }
-                else
-                {
-                    ((UnityAction)call)();
-                }
-            });
+            InvokeCalls(call => ((UnityAction)call)());
         }
     }
 }

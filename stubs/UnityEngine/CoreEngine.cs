@@ -426,11 +426,6 @@ namespace UnityEngine
             invokes.Add((owner, method, Time.time + delay));
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-
         // ---- the frame --------------------------------------------------------------------
 
         /// <summary>

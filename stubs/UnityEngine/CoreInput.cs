@@ -49,13 +49,9 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 
-        public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
-
         public static int touchCount => frameTouches.Length;
 
         public static Touch[] touches => frameTouches.ToArray();
-
-        public static Touch GetTouch(int index) => frameTouches[index];
 
         /// <summary>
         /// Host: a key pressed in the next frame.
@@ -163,14 +159,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 720;
-        public static int height { get; private set; } = 1280;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static int width { get; } = 720;
+        public static int height { get; } = 1280;
     }
 
     /// <summary>

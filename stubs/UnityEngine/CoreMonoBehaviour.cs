@@ -52,27 +52,12 @@ namespace UnityEngine
             Engine.StopCoroutines(c => c == routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(c => c.owner == this);
-        }
-
         /// <summary>
         /// Calls the method after time seconds of scaled time.
         /// </summary>
         public void Invoke(string methodName, float time)
         {
             Engine.AddInvoke(this, methodName, time);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvokes(this, methodName);
         }
     }
 

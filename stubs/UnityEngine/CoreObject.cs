@@ -333,7 +333,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled => m_Enabled && !m_Destroyed && m_GameObject != null && m_GameObject.activeInHierarchy;
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [SerializeField] internal Vector3 m_LocalPosition;
         [SerializeField] internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -352,8 +352,6 @@ namespace UnityEngine
         public int childCount => m_Children.Count;
 
         public Transform GetChild(int index) => m_Children[index];
-
-        public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {

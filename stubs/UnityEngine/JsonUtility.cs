@@ -40,7 +40,7 @@ namespace UnityEngine
             return obj == null ? default(T) : (T)obj;
         }
 
-        public static object FromJson(string json, Type type)
+        static object FromJson(string json, Type type)
         {
             if (string.IsNullOrEmpty(json))
             {
