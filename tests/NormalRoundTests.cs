@@ -32,6 +32,71 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewMoveWaitsUntilTheLastMergeHasSpawnedItsPiece()
+        {
+            Play();
+            Lay(2, 2);
+            Run("key left");
+            while (Value(0) != 4)
+            {
+                Host.Frame();
+            }
+            Run("key right", "key right", "wait 2");
+
+            Assert.Equal((1, 4), (Strategy.movements, Value(0)));
+        }
+
+        [Fact]
+        public void APieceSlidingWhenTheRoundRestartsIsGoneFromTheNewRound()
+        {
+            Play();
+            Lay(2);
+            Run("key right", "click Pause", "click End", "click Play", "wait 3");
+
+            Assert.Equal((7, 7), (Pieces(), Strategy.tileManager.allPieceItems.Count));
+        }
+
+        [Fact]
+        public void TheZoomOnANewTierLastsItsTimeAfterAnEarlierZoom()
+        {
+            Play("DoorNormal", "wait 6");
+            NormalCameraManager camera = Strategy.normalCameraManager;
+            float size = camera.targetSize;
+            Lay(2, 2);
+            Run("key left", "wait 1");
+            Lay(4, 4);
+            Run("key left", "wait 2.7");
+
+            Assert.Equal(size / 2, camera.targetSize);
+            Run("wait 1");
+            Assert.Equal(size, camera.targetSize);
+        }
+
+        [Fact]
+        public void AnUpgradedOrLaterOpeningPieceComesOnlyWhenItsDrawIsBelowThePercent()
+        {
+            Play();
+            Lay(4, 8);
+            Lay();
+            // A spawn draws its tile of the 16, then a number in 0..99 per step; a percent equal to
+            // a step's draw must stop there.
+            int[] Draws(int seed)
+            {
+                UnityEngine.Random.InitState(seed);
+                return new[] { UnityEngine.Random.Range(0, 16), UnityEngine.Random.Range(0, 100), UnityEngine.Random.Range(0, 100) };
+            }
+            Strategy.newUpgradedPieceRandomSpawnPercent = Draws(1)[1];
+            UnityEngine.Random.InitState(1);
+            Assert.Equal(2, Strategy.SpawnNewRandomPiece().settings.value);
+
+            Lay();
+            int seed = Enumerable.Range(0, 100).First(s => Draws(s)[1] < Draws(s)[2]);
+            Strategy.randomPieceBootPercent = Draws(seed)[2];
+            UnityEngine.Random.InitState(seed);
+            Assert.Equal(2, Strategy.SpawnNewRandomPieceBoot().settings.value);
+        }
+
+        [Fact]
         public void AMergeStreakUnlocksMarksAndANonMergingMovePaysTheReachedMark()
         {
             Play();
@@ -43,6 +108,7 @@ namespace Tests
             Assert.Equal(new[] { true, false, false, false }, streak.marks.Select(m => m.unlocked));
             Assert.True(streak.barFill.fillAmount > 0.2f);
             Assert.Equal(1, Count("[audio] play streak_unlock"));
+            Assert.Equal(new[] { "5", "10", "20", "40" }, streak.marks.Select(m => m.text.text));
 
             Run("tap ArrowRight", "wait 2");
             Assert.Equal(0, streak.currentAmount);
@@ -153,14 +219,19 @@ namespace Tests
         }
 
         [Fact]
-        public void PiecesBelowTheTierForTheScoreAreRemovedWithTheirPoints()
+        public void PiecesBelowTheTierForTheScoreAreRemovedWithTheirPointsShownAgain()
         {
             Play();
-            Lay(2, 4, 8);
+            Lay(2, 0, 8);
+            Tiles[1].SpawnTilePieceItem(GameManager.instance.gameConfig.GetTilePieceItemForValue(4), true);
+            Run("wait 2");
             Strategy.score = 398;
             typeof(GamePlayStrategy).GetMethod("DestroyUnavailablePieces", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Strategy, null);
 
             Assert.Equal(404, Strategy.score);
+            Run("wait 0.3");
+            Assert.Equal("+4", Tiles[1].currentPieceItem.pointsTMPro.text);
+            Assert.True(Tiles[1].currentPieceItem.pointsTMPro.color.a > 0.5f);
             Run("wait 2");
             Assert.Equal(new[] { 0, 0, 8 }, new[] { Value(0), Value(1), Value(2) });
         }

@@ -50,7 +50,7 @@ namespace Tests
                 ("playerCoins", C.less, 51, true), ("playerCoins", C.less, 50, false),
                 ("playerCoins", C.less_eq, 50, true), ("playerCoins", C.less_eq, 49, false),
                 ("playerCoins", C.eq, 50, true), ("playerCoins", C.eq, 51, false),
-                ("playerCoins", C.none, 50, false), ("playerGold", C.more_eq, 0, false),
+                ("playerCoins", C.none, 50, false), ("playerGold", C.more_eq, 0, false), ("playerCoins", C.eq, 50, false),
             };
             AchievementsManager manager = GameManager.instance.achievementsManager;
             manager.availableAchievements = cases.Select((c, i) =>
@@ -59,6 +59,7 @@ namespace Tests
                 (item.uid, item.stat, item.condition, item.value) = ("case" + i, c.stat, c.condition, c.value);
                 return item;
             }).ToArray();
+            manager.availableAchievements[^1].enabled = false; // the last case: met, but disabled
 
             GameManager.instance.gamePlayerPrefs.playerCoins = 50;
             manager.CheckAllAchievementsCompletion();

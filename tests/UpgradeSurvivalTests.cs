@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using Host;
 using Lantavik.ZombieGame;
 using UnityEngine;
 using Xunit;
@@ -93,9 +95,10 @@ namespace Tests
         public void ASurvivalKeyMovesOnlyWithAMoveGrantedAndEachBeatGrantsOne()
         {
             Play("DoorSurvival", "wait 1.5");
+            Assert.Equal(Pieces(), Survival.movementsAllowed);
             Prefs.soundsSetting = false; // the heartbeat's clip events then get no sound back
             Lay(2, 2);
-            Run("key left", "wait 0.5");
+            Run("key left", "swipe -60 60", "tap ArrowLeft", "wait 0.5");
             Assert.Equal((0, 2, 0), (Survival.movementsAllowed, Value(1), Strategy.movements));
 
             int beats = Survival.survivalHeart.numIterations + Survival.survivalClock.numIterations;
@@ -112,13 +115,16 @@ namespace Tests
         [Fact]
         public void ThePauseMenuFreezesTimeComesBackFromItsMenusShowsTheModesLeaderboardAndGoesHome()
         {
+            File.WriteAllText(PrefsPath, "{\"vibrationSetting\": 0}");
             Play("DoorSurvival");
             Run("click Pause");
             int beats = Survival.survivalHeart.numIterations;
             Run("wait 2");
             Assert.Equal((0f, "True", beats), (Time.timeScale, Get("PauseContent.activeSelf"), Survival.survivalHeart.numIterations));
 
-            Run("click PauseSettings", "wait 0.5", "click SettingsClose", "click PauseAchievements", "wait 0.5", "click AchievementsClose",
+            Run("click PauseSettings", "wait 0.5", "click VibrationSwitchButton", "wait 3.5");
+            Assert.NotEqual(Vector3.zero, GameHost.Find("VibrationImage").transform.localPosition);
+            Run("click SettingsClose", "click PauseAchievements", "wait 0.5", "click AchievementsClose",
                 "click PauseLeaderboard", "wait 1");
             Assert.Equal(("hide", "hide", "showSurvival"), (Get("Settings.Animator.currentState"), Get("AchievementsMenu.Animator.currentState"), Get("Leaders.Animator.currentState")));
             Run("click LeaderboardClose");
@@ -141,10 +147,10 @@ namespace Tests
             Run("click WatchVideo", "wait 0.8");
             Assert.Equal((false, 1f, 50), (Get("ModalVideo.ModalVideo.isOpen") == "True", Time.timeScale, Prefs.playerCoins));
             Assert.InRange(int.Parse(Get("CoinsText.Text.text")), 1, 49);
-            Assert.Equal("Coin(Clone)", Get("Coin(Clone)"));
+            Assert.Equal(("Coin(Clone)", "ModalPopup"), (Get("Coin(Clone)"), Get("CoinsPanel.PlayerCoinsPanel.coinsOriginTransform")));
 
             Run("wait 3");
-            Assert.Equal("50", Get("CoinsText.Text.text"));
+            Assert.Equal(("50", "CoinsOrigin"), (Get("CoinsText.Text.text"), Get("CoinsPanel.PlayerCoinsPanel.coinsOriginTransform")));
             Assert.Equal("null", Get("Coin(Clone)"));
             Assert.Equal(1, Count("[lechuck] stat total-earned-coins 50"));
         }

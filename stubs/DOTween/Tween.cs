@@ -48,22 +48,13 @@ namespace DG.Tweening
         }
 
         /// <summary>
-        /// Fraction 0..1 of the run, the delay not counted (not eased).
+        /// The time position in seconds within the loop cycle (one run), the delay not counted.
         /// </summary>
         public float position
         {
             get
             {
-                if (complete)
-                {
-                    return 1f;
-                }
-                if (duration <= 0f)
-                {
-                    return 0f;
-                }
-                double p = elapsed / duration;
-                return p >= 1 ? 1f : (float)p;
+                return complete || elapsed >= duration ? duration : (float)elapsed;
             }
         }
 

@@ -19,11 +19,11 @@ namespace UnityEngine
 
         /// <summary>
         /// Finds the method on the runtime type, most derived first, private methods of base
-        /// classes included.
+        /// classes included; a value is passed as its one parameter.
         /// </summary>
-        public Coroutine StartCoroutine(string methodName)
+        public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            MethodInfo method = Engine.FindMethod(GetType(), methodName, 0);
+            MethodInfo method = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
             if (method == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method on " + GetType().Name);
@@ -34,7 +34,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            return Engine.StartCoroutine(this, (IEnumerator)method.Invoke(this, null), methodName);
+            return Engine.StartCoroutine(this, (IEnumerator)method.Invoke(this, value == null ? null : new[] { value }), methodName);
         }
 
         public void StopCoroutine(string methodName)

@@ -125,8 +125,8 @@ public class AchievementsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The enabled parameter is ignored, so disabled achievements are returned and can unlock too;
-    /// an empty statName means any stat.
+    /// With enabled only enabled achievements are returned, so disabled ones never unlock; an
+    /// empty statName means any stat.
     /// </summary>
     public AchievementItem[] GetLockedAchievements(string statName = "", bool enabled = true)
     {
@@ -138,6 +138,7 @@ public class AchievementsManager : MonoBehaviour
         AchievementItem[] achList = System.Array.FindAll(this.availableAchievements,
             ach => 
             (!ach.completed)
+            && (enabled ? ach.enabled : true)
             && (statName != string.Empty ? ach.stat == statName : true)
             );
 

@@ -110,7 +110,7 @@ namespace Lantavik.ZombieGame
 
             // Taps are ignored unless the strategy allows a move; nothing checks the available
             // flag here.
-            if (gamePlayStrategy.CanMove(false))
+            if (gamePlayStrategy.CanMove(true))
             {
                 // A fresh movement of the arrow's type: the arrow's own one is marked simulated by
                 // the end-of-game checks and would keep the counters of earlier taps.

@@ -373,8 +373,8 @@ namespace Lantavik.ZombieGame
 		}
 
 		/// <summary>
-		/// Order matters: the movement is completed and scored, then cleared so the next input is
-		/// accepted, then low pieces are removed, then one new piece spawns.
+		/// Order matters: the movement is completed and scored, then cleared, then low pieces are
+		/// removed, then one new piece spawns; the next input is accepted once this has finished.
 		/// </summary>
 		private IEnumerator UpdateDoCompleteMovement()
 		{
@@ -479,8 +479,8 @@ namespace Lantavik.ZombieGame
 		/// <summary>
 		/// With simulationMode the board is only evaluated. No piece moves and no sound, counter or
 		/// currentMovement changes, but piecesMoved is still reported. The condition parses as
-		/// (CanMove &amp;&amp; no current movement) || simulation, so simulation ignores the game
-		/// state.
+		/// (CanMove &amp;&amp; no current or completing movement) || simulation, so simulation
+		/// ignores the game state.
 		/// </summary>
 		public Movement Move(Movement movement, bool simulationMode = false)
 		{
@@ -488,7 +488,7 @@ namespace Lantavik.ZombieGame
 				movement.simulated = true;
 			var piecesMoved = 0;
 			var maxPiecesMoved = 0;
-			if (CanMove() && currentMovement == null || simulationMode)
+			if (CanMove() && currentMovement == null && !isCompletingMovement || simulationMode)
 			{
 				if(!simulationMode)
 					normalCameraManager.ClearTarget();
@@ -680,16 +680,16 @@ namespace Lantavik.ZombieGame
 				if (pieceItemSettings != null)
 				{
 					var nextPieceItemSettings = gameManager.gameConfig.GetNextTilePieceItemForValue(pieceItemSettings.value);
-					// Random.Range(0, 100) is 0 to 99, so "<= 20" passes 21 times in 100. Each
+					// Random.Range(0, 100) is 0 to 99, so "< 20" passes 20 times in 100. Each
 					// step up also requires that value to be unlocked, so a two-step upgrade has
-					// about a 4.4% chance.
+					// a 4% chance.
 					if (nextPieceItemSettings != null &&
-						Random.Range(0, 100) <= newUpgradedPieceRandomSpawnPercent &&
+						Random.Range(0, 100) < newUpgradedPieceRandomSpawnPercent &&
 						playerUnlockedAvatars.unlockedAvatars.Contains(nextPieceItemSettings.value))
 					{
 						var nextNextPieceItemSettings = gameManager.gameConfig.GetNextTilePieceItemForValue(nextPieceItemSettings.value);
 						if (nextNextPieceItemSettings != null &&
-						    Random.Range(0, 100) <= newUpgradedPieceRandomSpawnPercent &&
+						    Random.Range(0, 100) < newUpgradedPieceRandomSpawnPercent &&
 						    playerUnlockedAvatars.unlockedAvatars.Contains(nextNextPieceItemSettings.value) )
 							pieceItemSettings = nextNextPieceItemSettings;
 						else
@@ -710,11 +710,11 @@ namespace Lantavik.ZombieGame
 				var pieceItemSettings = gameManager.gameConfig.GetTilePieceItemForScore(GetScore());
 				var bootPieces = gameManager.gameConfig.GetBootPieces();
 				// Boot pieces are walked in order. Each step continues with
-				// randomPieceBootPercent+1 in 100 chance and only while unlocked, so later boot
+				// randomPieceBootPercent in 100 chance and only while unlocked, so later boot
 				// pieces are rarer.
 				foreach (var bootPiece in bootPieces)
 				{
-					if(Random.Range(0, 100) > randomPieceBootPercent)
+					if(Random.Range(0, 100) >= randomPieceBootPercent)
 						break;
 					if (playerUnlockedAvatars.unlockedAvatars.Contains(bootPiece.value))
 					{

@@ -112,8 +112,8 @@ namespace Lantavik.ZombieGame
         }
 
         /// <summary>
-        /// Only calls with fromUpdate true require a banked move; swipes and the clock call without
-        /// it.
+        /// Only calls with fromUpdate true require a banked move; keys, arrows and swipes call with
+        /// it, the heart and the clock without it.
         /// </summary>
         public override bool CanMove(bool fromUpdate = false) {
             if(fromUpdate) {
@@ -125,8 +125,8 @@ namespace Lantavik.ZombieGame
         }
 
         protected override void OnMove(int piecesMoved) {
-            // Each move uses up one granted move, and nothing here stops the count from going
-            // below zero.
+            // Each move uses up one granted move; moves need one (CanMove(true)), so the count
+            // never goes below zero.
             SetMovementsAllowed(movementsAllowed - 1);            
         }
 

@@ -93,11 +93,10 @@ namespace Lantavik.ZombieGame
             // Closing first restores the time scale to 1 before the coins animate.
             CloseModal();
 
-            // StartCoroutine runs up to its first yield at once, so the first coin of this run
-            // spawns at the popup. The reset on the next line applies to later coins.
+            // Every coin of this run flies from the popup; the panel resets the origin when the
+            // run ends.
             panelCoins.SetCoinsOriginTransform(popupRect);
             panelCoins.DoAddMoreCoins();
-            panelCoins.SetCoinsOriginTransform();
         }
 
         private void ShowModal(bool invokeOnComplete = true)

@@ -51,14 +51,14 @@ namespace Lantavik.ZombieGame
 		}
 
 		/// <summary>
-		/// ClearTargetCoroutine is started with an IEnumerator, so StopCoroutine by name may not
-		/// stop earlier runs. An older timer can reset the zoom early.
+		/// ClearTargetCoroutine is started by name, so StopCoroutine by name stops an earlier timer
+		/// before it can reset this zoom early.
 		/// </summary>
 		public void SetTargetForTime(Transform targetTransform, float factor = 2f, float time = 2f)
 		{
 			SetTarget(targetTransform, factor);
 			StopCoroutine("ClearTargetCoroutine");
-			StartCoroutine(ClearTargetCoroutine(time));
+			StartCoroutine("ClearTargetCoroutine", time);
 		}
 		
 		public void SetTarget(Transform targetTransform, float factor = 2f)

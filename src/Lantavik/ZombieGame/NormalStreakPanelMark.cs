@@ -30,9 +30,6 @@ namespace Lantavik.ZombieGame
 
             unlocked = false;
             text.text = coins.ToString();
-            // The label ends up showing the threshold amount, since this overwrites the coins
-            // text.
-            text.text = amount.ToString();
         }
 
         public void Unlock() {

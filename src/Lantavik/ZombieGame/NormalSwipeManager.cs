@@ -93,7 +93,7 @@ namespace Lantavik.ZombieGame
                 }
     #endif
 
-            if(gamePlayStrategy != null && gamePlayStrategy.CanMove(false)) {
+            if(gamePlayStrategy != null && gamePlayStrategy.CanMove(true)) {
 
                 Movement movement = null;
 

@@ -133,7 +133,7 @@ namespace Lantavik.ZombieGame
 
             tw.OnUpdate(() =>
             {
-                float pct = tw.position;
+                float pct = tw.position / duration;
 
                 // Lerp clamps t to 0..1, so the bulge reaches full size at half the flight. After
                 // that, pct reverses and brings it back to zero by arrival.
@@ -143,14 +143,15 @@ namespace Lantavik.ZombieGame
                 // The container eases 10% toward the target each update, which smooths the arc.
                 container.localPosition = Vector3.Lerp(container.localPosition, newLocalPosition, 0.1f);
 
-                // Each callback fires once: mid after half the flight, almost after 80%.
-                if (tw.position > 0.5f && !midArrivedDone)
+                // Each callback fires once: mid after half the flight, almost after 80%; position
+                // is in seconds.
+                if (tw.position / duration > 0.5f && !midArrivedDone)
                 {
                     midArrivedDone = true;
                     midCallback(this as PlayerCoinsPanelCoin);
                 }
 
-                if (tw.position > 0.8f && !almostArrivedDone)
+                if (tw.position / duration > 0.8f && !almostArrivedDone)
                 {
                     almostArrivedDone = true;
                     almostCallback(this as PlayerCoinsPanelCoin);

@@ -76,9 +76,9 @@ namespace Lantavik.ZombieGame{
 		private void SetVibrationOn(){
 			gameManager.vibrationManager.SetVibration(true);
 
-			// This tween has no SetUpdate(true), so turned on while paused it waits for timeScale
-			// to return to non-zero.
-			shakeTween = vibrationImage.transform.DOShakePosition(1, 5, 10, 5).SetDelay(3);
+			// SetUpdate(true) runs the shake on unscaled time, so it also moves when turned on
+			// from the pause menu.
+			shakeTween = vibrationImage.transform.DOShakePosition(1, 5, 10, 5).SetDelay(3).SetUpdate(true);
 			shakeTween.OnComplete(()=>{
 				shakeTween.Restart();
 			});

@@ -68,9 +68,8 @@ namespace Lantavik.ZombieGame
 
         private void Update() {
             
-            // Counts down once initialized, even before StartGame; spawning still waits for
-            // CanMove.
-            if(initialized && isActiveAndEnabled) {
+            // Counts down only between StartGame and EndGame; spawning still waits for CanMove.
+            if(initialized && gameStarted && isActiveAndEnabled) {
                 currentTimeRemaining -= Time.deltaTime;
 
                 // While moves are blocked the timer stays at or below zero, so a piece spawns as

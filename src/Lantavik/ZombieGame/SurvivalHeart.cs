@@ -69,7 +69,7 @@ namespace Lantavik.ZombieGame
 
         private void Update()
         {
-            if (initialized && isActiveAndEnabled && Time.timeScale > 0)
+            if (initialized && gameStarted && isActiveAndEnabled && Time.timeScale > 0)
             {
                 currentTimeRemaining -= Time.deltaTime;
 

@@ -116,11 +116,6 @@ namespace Lantavik.ZombieGame
 
             int c = 0;
 
-            // Both lists are replaced with new empty ones here, so the destroy loop below runs
-            // over an empty list.
-            movingPieceItems = new List<TilePieceItem>();
-            allPieceItems = new List<TilePieceItem>();
-            
             foreach (var tile in tiles)
             {
                 // The tile index is its position in the child order that tiles was filled in.
@@ -128,13 +123,18 @@ namespace Lantavik.ZombieGame
                 c++;
             }
 
+            // Pieces still sliding from the last round are destroyed before both lists are
+            // replaced with new empty ones; each removes itself from the list, hence the copy.
             if (movingPieceItems != null)
             {
-                foreach (var movingPieceItem in movingPieceItems)
+                foreach (var movingPieceItem in movingPieceItems.ToArray())
                 {
                     movingPieceItem.DestroyPieceItem();
                 }
             }
+
+            movingPieceItems = new List<TilePieceItem>();
+            allPieceItems = new List<TilePieceItem>();
 
             if (originalLocalScaleTween != null)
             {

@@ -216,10 +216,11 @@ namespace Lantavik.ZombieGame
         {
             pointsTMPro.text = "+" + points;
             pointsTMPro.gameObject.SetActive(true);
-            // This copy with alpha 1 is never assigned; the face colour comes from settings, and
-            // DOFade below then fades it to 0.
-            Color c = pointsTMPro.faceColor;
+            // The label's colour is back at alpha 1, since DOFade below fades it to 0 each time;
+            // the face colour comes from settings.
+            Color c = pointsTMPro.color;
             c.a = 1f;
+            pointsTMPro.color = c;
             pointsTMPro.faceColor = settings.pointsFaceColor;
             // All label timings scale with settings.timeMultiplier; with a multiplier of 2 the
             // punch takes 0.4 s and the fade 2 s.
