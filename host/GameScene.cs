@@ -237,6 +237,7 @@ namespace Host
             GameObject go = Build.Ui("EndPanel", parent);
             NormalEndGame endGame = go.AddComponent<NormalEndGame>();
             endGame.animator = Build.Animator(go);
+            ModalCurves.Scale(endGame.animator, go.transform, "Close", "ShowSubmit", "ShowSubmitted", "ShowMenu");
             endGame.playerScore1 = Build.Label("EndScore", go.transform);
             endGame.playerScore2 = Build.Label("EndScoreSubmit", go.transform);
             GameObject fieldObject = Build.Ui("NameField", go.transform);
@@ -269,13 +270,16 @@ namespace Host
     }
 
     /// <summary>
-    /// Stands in for the activation curves of a modal's Open and Close clips, which show and hide
-    /// its overlay and container (the stand-in Animator only sends clip events): the clip event
-    /// Shown("True"/"False"). What the container offers is left to the modal's own code.
+    /// Stands in for the curves of the clips that show and hide a modal or a menu (the stand-in
+    /// Animator only sends clip events): the clip event Shown("True"/"False") activates a modal's
+    /// overlay and container (shown), or scales a menu's content (scaled) to full size or to zero,
+    /// which keeps its components' life cycle as off-screen clips do. What they offer is left to
+    /// the game's own code.
     /// </summary>
     public class ModalCurves : MonoBehaviour
     {
-        public GameObject[] shown;
+        public GameObject[] shown = new GameObject[0];
+        public Transform[] scaled = new Transform[0];
 
         public void Shown(string active)
         {
@@ -283,6 +287,24 @@ namespace Host
             {
                 go.SetActive(active == "True");
             }
+            foreach (Transform content in scaled)
+            {
+                content.localScale = active == "True" ? Vector3.one : Vector3.zero;
+            }
+        }
+
+        /// <summary>
+        /// The menu's content starts hidden, is shown by the show states and hidden by the hide state.
+        /// </summary>
+        public static void Scale(Animator animator, Transform content, string hide, params string[] show)
+        {
+            animator.gameObject.AddComponent<ModalCurves>().scaled = new[] { content };
+            content.localScale = Vector3.zero;
+            foreach (string state in show)
+            {
+                animator.runtimeAnimatorController.On(state, "Shown", "True");
+            }
+            animator.runtimeAnimatorController.On(hide, "Shown", "False");
         }
     }
 }

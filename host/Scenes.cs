@@ -156,7 +156,7 @@ namespace Host
         static void SettingsMenu(Transform parent)
         {
             GameObject menu = Build.Ui("Settings", parent);
-            Build.UnscaledAnimator(menu);
+            ModalCurves.Scale(Build.UnscaledAnimator(menu), menu.transform, "hide", "show");
             Settings settings = menu.AddComponent<Settings>();
             settings.musicSwitch = Switch("MusicSwitch", menu.transform);
             settings.soundSwitch = Switch("SoundSwitch", menu.transform);
@@ -190,6 +190,7 @@ namespace Host
             Build.UnscaledAnimator(menuObject);
             AchievementsMenu menu = menuObject.AddComponent<AchievementsMenu>();
             menu.content = Build.Ui("AchievementsContent", menuObject.transform);
+            ModalCurves.Scale(menuObject.GetComponent<Animator>(), menu.content.transform, "hide", "show");
             menu.visualAchievementsParent = Build.Ui("AchievementsWall", menu.content.transform).transform;
             menu.sceneryFG = Build.Image("AchievementsForeground", menu.content.transform, "crypt_foreground").gameObject;
             menu.visualAchievementPrefab = item;
@@ -211,6 +212,7 @@ namespace Host
             Build.UnscaledAnimator(menuObject, ("show", "AnimationEvent", "active", 0.3f));
             LeaderboardMenu menu = menuObject.AddComponent<LeaderboardMenu>();
             menu.content = Build.Ui("LeaderboardContent", menuObject.transform);
+            ModalCurves.Scale(menuObject.GetComponent<Animator>(), menu.content.transform, "hide", "show");
             menu.topPositionTextPrefab = TopRow("TopRow", prefabs).gameObject;
             menu.topPositionsParentNormal = Build.Ui("TopNormal", menu.content.transform).transform;
             menu.currentUserNormal = TopRow("MyRankNormal", menu.content.transform);

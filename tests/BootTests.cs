@@ -51,5 +51,17 @@ namespace Tests
             Assert.Equal("hide", Get("Settings.Animator.currentState"));
             Assert.Equal("show", Get("LeaderboardMenu.Animator.currentState"));
         }
+
+        [Fact]
+        public void AClosedMenuIsOffTheScreenUntilItsShowClip()
+        {
+            Start();
+            Run("wait 3", "click MusicSwitchButton");
+            Assert.Equal(1, Count("[host] no active button MusicSwitchButton"));
+            Assert.DoesNotContain("MusicSwitchButton", Show());
+
+            Run("click DoorSettings", "wait 1.5", "click MusicSwitchButton");
+            Assert.Equal(1, Count("[audio] play switch_off"));
+        }
     }
 }
