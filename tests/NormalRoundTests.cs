@@ -145,6 +145,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheStreakStepAndEndInspectorTogglesActOnceAndClearThemselves()
+        {
+            Play();
+            Lay(2, 2);
+            Run("key left", "wait 2", "set StreakPanel.NormalStreakPanel.debugIncrement true", "wait 0.1");
+            Assert.Equal((2, "False"), (Strategy.normalStreakPanel.currentAmount, Get("StreakPanel.NormalStreakPanel.debugIncrement")));
+
+            Run("set GamePlay.GamePlayManager.debugTriggerEndGame true", "wait 1");
+            Assert.Equal(("ShowSubmit", "4", "False"), (Get("EndPanel.Animator.currentState"), Get("EndScore.Text.text"), Get("GamePlay.GamePlayManager.debugTriggerEndGame")));
+        }
+
+        [Fact]
         public void ANameIsCheckedThenABestSubmittedUnderItShowsInTheLeaderboardWithItsRank()
         {
             Play();
