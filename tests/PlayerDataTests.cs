@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Host;
@@ -206,23 +207,40 @@ namespace Tests
         }
 
         [Fact]
-        public void ABestScoreKeepsItsFieldsAndDatesThroughThePlayerPrefs()
+        public void ABestScoreAndTheChestEndKeepTheirDatesThroughThePlayerPrefsInAnotherCulture()
         {
             Start();
             GamePlayerPrefs prefs = GameManager.instance.gamePlayerPrefs;
             var start = new DateTime(2024, 3, 9, 21, 5, 7);
-            prefs.playerBestScoreNormal = new PlayerScore
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            PlayerScore read;
+            DateTime? chestEnd;
+            try
             {
-                score = 1234, movements = 56, bestPiece = 128, upgradesUsed = 2, coinsSpent = 30, playTime = 95,
-                submittedToLeaderboard = true, isBestScore = true, startDateTime = start, endDateTime = start.AddMinutes(3)
-            };
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                prefs.playerBestScoreNormal = new PlayerScore
+                {
+                    score = 1234, movements = 56, bestPiece = 128, upgradesUsed = 2, coinsSpent = 30, playTime = 95,
+                    submittedToLeaderboard = true, isBestScore = true, startDateTime = start, endDateTime = start.AddMinutes(3)
+                };
+                prefs.rewardChestCountdownEndTime = start;
 
-            PlayerScore read = prefs.playerBestScoreNormal;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // the device's language changed since
+                read = prefs.playerBestScoreNormal;
+                chestEnd = prefs.rewardChestCountdownEndTime;
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             Assert.Equal((1234, 56, 128, 2, 30, 95, true, true), (read.score, read.movements, read.bestPiece, read.upgradesUsed, read.coinsSpent, read.playTime, read.submittedToLeaderboard, read.isBestScore));
-            Assert.Equal((start, start.AddMinutes(3)), (read.startDateTime, read.endDateTime));
+            Assert.Equal((start, start.AddMinutes(3), start), (read.startDateTime, read.endDateTime, chestEnd));
             Assert.NotEqual(string.Empty, read.hash);
             Assert.Equal(0, prefs.playerBestScoreSurvival.score);
+
+            prefs.rewardChestCountdownEndTime = null;
+            Assert.Null(prefs.rewardChestCountdownEndTime);
         }
 
         [Fact]

@@ -141,7 +141,10 @@ namespace Tests
         public void TheVideoRewardFliesInAsCoinsWhileTheCountClimbsToTheStoredCoins()
         {
             Play("DoorNormal");
-            Run("click GetMoreCoins", "wait 0.5");
+            Run("click GetMoreCoins", "wait 0.5", "click ModalClose", "click GetMoreCoins");
+            Assert.Equal((false, 1f), (Get("ModalVideo.ModalVideo.isOpen") == "True", Time.timeScale)); // reopened while closing: dropped
+
+            Run("wait 0.5", "click GetMoreCoins", "wait 0.5");
             Assert.Equal((true, 0f), (Get("ModalVideo.ModalVideo.isOpen") == "True", Time.timeScale));
 
             Run("click WatchVideo", "wait 0.8");

@@ -127,7 +127,7 @@ namespace UnityEngine
     /// Reads file:// and http(s) URLs for real, error set on failure: a local file at once (as a
     /// frame would take no longer), the web off the loop, so simulated time doesn't outrun a file read.
     /// </summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly Task<string> download;
 
@@ -157,6 +157,11 @@ namespace UnityEngine
         public string error => download.IsFaulted ? download.Exception.GetBaseException().Message : (download.IsCompleted ? null : string.Empty);
 
         public string text => download.IsCompletedSuccessfully ? download.Result : string.Empty;
+
+        /// <summary>Nothing native to release: each read's client is disposed when the read ends.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>

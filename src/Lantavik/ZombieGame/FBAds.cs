@@ -313,10 +313,9 @@ namespace Lantavik.ZombieGame
                             if (callbackOK != null)
                             {
                                 callbackOK.Invoke();
-                                // The follow-up load runs only when a callback was passed; a call
-                                // without a callback does not reload here.
-                                LoadRewardedVideoAd();
                             }
+                            // The follow-up load runs with or without a callback.
+                            LoadRewardedVideoAd();
                         }
                     };
 
@@ -333,8 +332,8 @@ namespace Lantavik.ZombieGame
                             if (callbackOK != null)
                             {
                                 callbackOK.Invoke();
-                                LoadRewardedVideoAd();
                             }
+                            LoadRewardedVideoAd();
                         }
                     };
 
@@ -353,8 +352,8 @@ namespace Lantavik.ZombieGame
                             if (callbackOK != null)
                             {
                                 callbackOK.Invoke();
-                                LoadRewardedVideoAd();
                             }
+                            LoadRewardedVideoAd();
                         }
                     };
 

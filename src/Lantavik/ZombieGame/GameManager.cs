@@ -134,6 +134,7 @@ namespace Lantavik.ZombieGame
                 {
                     isNetworkConnected = true;
                 }
+                www.Dispose();
 
                 // Real-time wait, so polling continues while timeScale is 0: every 60 s when
                 // online, every 3 s when offline to notice recovery quickly.

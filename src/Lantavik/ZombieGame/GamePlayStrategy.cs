@@ -398,7 +398,7 @@ namespace Lantavik.ZombieGame
 				if (newPieceSpawnWaitTime > 0 && lastMovement.pointsScored > 0)
 					yield return new WaitForSeconds(newPieceSpawnWaitTime);
 				if(!CompleteMovementSpawnPiece())
-					yield return null;
+					yield break;
 			}
 
 			isCompletingMovement = false;

@@ -2,6 +2,7 @@ using LeChuckAPI.Api;
 using UnityEngine;
 using UnityEngine.Events;
 using System; 
+using System.Globalization;
 using System.Collections.Generic;
 
 namespace Lantavik.ZombieGame
@@ -83,23 +84,23 @@ namespace Lantavik.ZombieGame
 			get
 			{
 				// An empty stored date reads as the current time; dates are stored in the
-				// culture's ToString format and parsed back with the same culture.
-				return this.m_startDateTime == string.Empty ? DateTime.Now : Convert.ToDateTime(this.m_startDateTime);
+				// invariant culture's format, so a change of device culture still reads them.
+				return this.m_startDateTime == string.Empty ? DateTime.Now : Convert.ToDateTime(this.m_startDateTime, CultureInfo.InvariantCulture);
 			}
 			set
 			{
-				this.m_startDateTime = value.ToString();
+				this.m_startDateTime = value.ToString(CultureInfo.InvariantCulture);
 			}
 		}
 		public DateTime endDateTime
 		{
 			get
 			{
-				return this.m_endDateTime == string.Empty ? DateTime.Now : Convert.ToDateTime(this.m_endDateTime);
+				return this.m_endDateTime == string.Empty ? DateTime.Now : Convert.ToDateTime(this.m_endDateTime, CultureInfo.InvariantCulture);
 			}
 			set
 			{
-				this.m_endDateTime = value.ToString();
+				this.m_endDateTime = value.ToString(CultureInfo.InvariantCulture);
 			}
 		}
 	}
@@ -458,9 +459,7 @@ namespace Lantavik.ZombieGame
 				if (PlayerPrefs.HasKey("rewardChestCountdownEndTime"))
 				{
 					var stringDate = PlayerPrefs.GetString("rewardChestCountdownEndTime");
-					// Parsed with the current culture; a change of device culture can make a
-					// stored value unreadable.
-					return DateTime.Parse(stringDate);
+					return DateTime.Parse(stringDate, CultureInfo.InvariantCulture);
 				}
 				else
 				{
@@ -469,9 +468,13 @@ namespace Lantavik.ZombieGame
 			}
 			set
 			{
-				// Assigning null stores an empty string, so HasKey stays true and the getter then
-				// fails to parse it.
-				var stringDate = value.ToString();
+				// Assigning null deletes the key, so the getter reads null again.
+				if (!value.HasValue)
+				{
+					PlayerPrefs.DeleteKey("rewardChestCountdownEndTime");
+					return;
+				}
+				var stringDate = value.Value.ToString(CultureInfo.InvariantCulture);
 				PlayerPrefs.SetString("rewardChestCountdownEndTime", stringDate);
 				
 			}

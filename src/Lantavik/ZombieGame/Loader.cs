@@ -19,10 +19,13 @@ namespace Lantavik.ZombieGame{
 			instance = this;
 			   animator = GetComponent<Animator>();
 			Hide();
-			// Subscribes without ever unsubscribing, so the handler stays attached for the life of
-			// this object.
+			// Unsubscribed in OnDestroy, so a destroyed loader's handler is not left attached.
 			SceneManager.sceneLoaded += OnSceneFinishedLoading;
    		}
+
+		void OnDestroy(){
+			SceneManager.sceneLoaded -= OnSceneFinishedLoading;
+		}
 		
 		public void Show(string nextSceneName){
 			content.SetActive(true);

@@ -101,15 +101,16 @@ namespace Lantavik.ZombieGame
 
         private void ShowModal(bool invokeOnComplete = true)
         {
-            // With the time scale at zero, the tweens need SetUpdate(true) or they would never
-            // advance.
-            Time.timeScale = 0;
-
-            // Calls made during a running scale tween, or while already open, are dropped.
+            // Calls made during a running scale tween, or while already open, are dropped and
+            // leave the time scale as it is.
             if ((scaleTween != null && scaleTween.IsPlaying()) || isOpen)
             {
                 return;
             }
+
+            // With the time scale at zero, the tweens need SetUpdate(true) or they would never
+            // advance.
+            Time.timeScale = 0;
 
             isOpen = true;
             bgImage.gameObject.SetActive(isOpen);
@@ -126,12 +127,12 @@ namespace Lantavik.ZombieGame
 
         private void HideModal(bool invokeOnComplete = true)
         {
-            Time.timeScale = 1;
-
             if ((scaleTween != null && scaleTween.IsPlaying()) || !isOpen)
             {
                 return;
             }
+
+            Time.timeScale = 1;
 
             isOpen = false;
             bgImage.gameObject.SetActive(isOpen);

@@ -164,9 +164,9 @@ namespace Lantavik.ZombieGame
                 nameField.text = RandomNameGenerator.Generate2WordName().ToUpper();
             }
 
-            // Names under 4 characters, or equal to the default prompt or the hint text, are
-            // rejected.
-            if(nameField.text.Length >= 4 && nameField.text != nameFieldDefaultText && nameField.text != "4 LETTERS MIN") {
+            // Names under 4 characters, or equal to the default prompt (as the filter leaves it)
+            // or the hint text, are rejected.
+            if(nameField.text.Length >= 4 && nameField.text != nameFieldDefaultText.Substring(0, System.Math.Min(15, nameFieldDefaultText.Length)) && nameField.text != "4 LETTERS MIN") {
 
                 // Disabled so repeated clicks cannot start a second submit coroutine.
                 submitButton.interactable = false;               

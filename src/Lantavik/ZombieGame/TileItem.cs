@@ -268,7 +268,7 @@ namespace Lantavik.ZombieGame
                                 // From() plays the rise from 0.5 units lower up to the current
                                 // local position.
                                 this.transform
-                                    .DOLocalMoveY(-.5f, .7f)
+                                    .DOLocalMoveY(this.transform.localPosition.y - .5f, .7f)
                                     .SetEase(Ease.OutExpo)
                                     .From();
                             });

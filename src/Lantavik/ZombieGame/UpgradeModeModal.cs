@@ -96,13 +96,13 @@ namespace Lantavik.ZombieGame
         }
         public void Open(TileItem tileItem, TilePieceItem currentPieceItem, bool triggerAnimator = true)
         {
-            // Stopping by name only works because these coroutines are always started with the
-            // string overload.
-            StopCoroutine("CheckGetCoinsCoroutine");
-            StopCoroutine("CheckCoinsAmountCoroutine");
-
             if (initialized && !isOpen && !opening)
             {
+                // Stopping by name only works because these coroutines are always started with
+                // the string overload. A call while open or opening keeps the running polls.
+                StopCoroutine("CheckGetCoinsCoroutine");
+                StopCoroutine("CheckCoinsAmountCoroutine");
+
                 // If there is no next piece, the piece cannot be upgraded and nothing opens.
                 nextPiece = GameManager.instance.gameConfig.GetNextTilePieceItemForValue(currentPieceItem.settings.value);
 
