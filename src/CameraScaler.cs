@@ -8,14 +8,14 @@ public class CameraScaler : MonoBehaviour
 
 	void OnEnable()
 	{
-		DoIt ();
+		UpdateOrthographicSize ();
 	}
 
 	void Update()
 	{
 	}
 
-	void DoIt(){
+	void UpdateOrthographicSize(){
 		float aspectRatio = (float)Screen.width / (float)Screen.height;
 		// Fixes the visible width at horizontalResolution / 100 units. For example, 550 over
 		// aspect 0.5 gives a size of 5.5, which is 5.5 units wide.

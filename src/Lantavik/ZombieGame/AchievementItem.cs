@@ -58,8 +58,8 @@ public class AchievementItem : ScriptableObject
         // The stat is read by reflection: "get_" + stat must name a public property getter on the
         // player prefs object that returns int, or the cast throws; an unknown name leaves the
         // achievement locked.
-        System.Type myType = GameManager.instance.gamePlayerPrefs.GetType();
-        System.Reflection.MethodInfo getMethod = myType.GetMethod("get_" + this.stat);
+        System.Type prefsType = GameManager.instance.gamePlayerPrefs.GetType();
+        System.Reflection.MethodInfo getMethod = prefsType.GetMethod("get_" + this.stat);
         if (getMethod != null)
         {
             int currentStatVal = (int)getMethod.Invoke(GameManager.instance.gamePlayerPrefs, null);

@@ -265,10 +265,10 @@ public class AudioManager : MonoBehaviour
             {
                 if (clip == null || clip.name != soundName)
                 {
-                    AudioManagerClip clip2 = PlayTheme(soundName);
-                    if (clip2 != null)
+                    AudioManagerClip startedClip = PlayTheme(soundName);
+                    if (startedClip != null)
                     {
-                        clip2.channel = channel;
+                        startedClip.channel = channel;
                     }
                 }
             }

@@ -367,7 +367,7 @@ namespace Lantavik.ZombieGame
 				var highestPieceItem = gameManager.gameConfig.GetTilePieceItemForScore(GetScore());
 				if (highestPieceItem.value > pieceItem.settings.value)
 				{
-					DestroyPieceItemWithWithPoints(pieceItem);
+					DestroyPieceItemWithPoints(pieceItem);
 				}
 			}
 		}
@@ -487,7 +487,7 @@ namespace Lantavik.ZombieGame
 			if(simulationMode)
 				movement.simulated = true;
 			var piecesMoved = 0;
-			var maxPiecesMoved = 0;
+			var maxSlideDistance = 0;
 			if (CanMove() && currentMovement == null && !isCompletingMovement || simulationMode)
 			{
 				if(!simulationMode)
@@ -497,7 +497,7 @@ namespace Lantavik.ZombieGame
 				{
 					// Tiles are visited in group order. Each piece scans back through tiles
 					// already processed, nearest first, and stops at the first one it cannot
-					// enter. maxPiecesMoved keeps the longest slide distance, which picks the
+					// enter. maxSlideDistance keeps the longest slide distance, which picks the
 					// sound.
 					var processedTiles = new List<TileItem>();
 					foreach (var tile in tilesGroup.tiles)
@@ -511,8 +511,8 @@ namespace Lantavik.ZombieGame
 								if (CanPieceBeMoved(tile.currentPieceItem, checkProcessedTile))
 								{
 									toTile = checkProcessedTile;
-									if (processedTiles.Count - i > maxPiecesMoved)
-										maxPiecesMoved = processedTiles.Count - i;
+									if (processedTiles.Count - i > maxSlideDistance)
+										maxSlideDistance = processedTiles.Count - i;
 								}
 								else
 								{
@@ -544,13 +544,13 @@ namespace Lantavik.ZombieGame
 					{
 						OnMove(piecesMoved);
 						StopCoroutine("CheckEndGameCoroutine");
-						if (maxPiecesMoved == 3)
+						if (maxSlideDistance == 3)
 						{
 							var sound3 = gameManager.audioManager.PlaySound(stoneSound3Tiles);
 							if(sound3 != null)
 								sound3.volume = stoneSound3Volume;
 						}
-						else if (maxPiecesMoved == 2)
+						else if (maxSlideDistance == 2)
 						{
 							var sound2 = gameManager.audioManager.PlaySound(stoneSound2Tiles);
 							if(sound2 != null)
@@ -744,7 +744,7 @@ namespace Lantavik.ZombieGame
 			return null;
 		}
 
-		public void DestroyPieceItemWithWithPoints(TilePieceItem tilePieceItem)
+		public void DestroyPieceItemWithPoints(TilePieceItem tilePieceItem)
 		{
 			// The isBeingDestroyed guard prevents scoring the same piece twice.
 			if (!tilePieceItem.isBeingDestroyed)

@@ -46,7 +46,7 @@ namespace Lantavik.ZombieGame
         ChestReward chest;
 
         Tween zoomTween;
-        Tween zoomTween2;
+        Tween zoomScaleTween;
 
         private void Awake()
         {
@@ -201,15 +201,15 @@ namespace Lantavik.ZombieGame
 
                 // Pairs with the threefold scale below. For example, a door at (2, 1, 0) moves the
                 // panel to (-6, -3, 0).
-                var vector2 = -toPosition.position * 3;
+                var targetPosition = -toPosition.position * 3;
 
                 isPlaying = true;
 
                 var onZoomInAlmostCompleteTriggered = false;
 
-                zoomTween = mainMenuPanelMoveTransform.DOMove(vector2, 1);
+                zoomTween = mainMenuPanelMoveTransform.DOMove(targetPosition, 1);
                 // Both tweens last one second, so only zoomTween carries callbacks.
-                zoomTween2 = mainMenuPanelZoomTransform.DOScale(Vector3.one * 3, 1);
+                zoomScaleTween = mainMenuPanelZoomTransform.DOScale(Vector3.one * 3, 1);
                 zoomTween.OnUpdate(() =>
                 {
                     // The flag makes the early callback fire once, even though OnUpdate runs every
@@ -243,7 +243,7 @@ namespace Lantavik.ZombieGame
             if (isPlaying)
             {
                 zoomTween = mainMenuPanelMoveTransform.DOMove(mainMenuPanelOriginalPosition, 1);
-                zoomTween2 = mainMenuPanelZoomTransform.DOScale(mainMenuPanelOriginalScale, 1);
+                zoomScaleTween = mainMenuPanelZoomTransform.DOScale(mainMenuPanelOriginalScale, 1);
 
                 // isPlaying is cleared only when the move-back ends, so clicks stay blocked for
                 // about two seconds in total.
@@ -273,8 +273,8 @@ namespace Lantavik.ZombieGame
             // The close animation plays only once the chest has added its coins.
             if (chest.coinsAdded)
             {
-                var animator = chest.GetComponent<Animator>();
-                animator.SetTrigger("closeChest");
+                var chestAnimator = chest.GetComponent<Animator>();
+                chestAnimator.SetTrigger("closeChest");
             }
         }
     }

@@ -41,8 +41,8 @@ namespace Lantavik.ZombieGame{
 			// DEBUG
 			if(triggerNotification){
 				triggerNotification = false;
-				AchievementItem a = gameManager.achievementsManager.GetAchievementByUid("avatar-spider");
-				newAchievementNotification.Show(a);
+				AchievementItem achievement = gameManager.achievementsManager.GetAchievementByUid("avatar-spider");
+				newAchievementNotification.Show(achievement);
 			}
 			// DEBUG
 			

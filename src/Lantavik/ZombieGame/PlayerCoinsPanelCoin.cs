@@ -107,7 +107,7 @@ namespace Lantavik.ZombieGame
         public void TravelTo(Vector3 destination, float duration, UnityAction<PlayerCoinsPanelCoin> almostCallback, UnityAction<PlayerCoinsPanelCoin> midCallback, UnityAction<PlayerCoinsPanelCoin> callback)
         {
             // Unscaled time lets coins fly while a modal has the game paused.
-            var tw = transform.DOMove(destination, duration).SetEase(Ease.OutSine).SetUpdate(true);
+            var moveTween = transform.DOMove(destination, duration).SetEase(Ease.OutSine).SetUpdate(true);
 
             var almostArrivedDone = false;
             var midArrivedDone = false;
@@ -123,7 +123,7 @@ namespace Lantavik.ZombieGame
             Vector3 perpendicular = rot * diff;
             float perpendicularDistance = perpendicularDistances[Random.Range(0, perpendicularDistances.Length)];
 
-            tw.OnComplete(() =>
+            moveTween.OnComplete(() =>
             {
                 callback(this as PlayerCoinsPanelCoin);
                 Destroy(this.gameObject);
@@ -131,9 +131,9 @@ namespace Lantavik.ZombieGame
 
             var containerOriginalPosition = container.localPosition;
 
-            tw.OnUpdate(() =>
+            moveTween.OnUpdate(() =>
             {
-                float pct = tw.position / duration;
+                float pct = moveTween.position / duration;
 
                 // Lerp clamps t to 0..1, so the bulge reaches full size at half the flight. After
                 // that, pct reverses and brings it back to zero by arrival.
@@ -145,13 +145,13 @@ namespace Lantavik.ZombieGame
 
                 // Each callback fires once: mid after half the flight, almost after 80%; position
                 // is in seconds.
-                if (tw.position / duration > 0.5f && !midArrivedDone)
+                if (moveTween.position / duration > 0.5f && !midArrivedDone)
                 {
                     midArrivedDone = true;
                     midCallback(this as PlayerCoinsPanelCoin);
                 }
 
-                if (tw.position / duration > 0.8f && !almostArrivedDone)
+                if (moveTween.position / duration > 0.8f && !almostArrivedDone)
                 {
                     almostArrivedDone = true;
                     almostCallback(this as PlayerCoinsPanelCoin);

@@ -112,16 +112,16 @@ namespace Lantavik.ZombieGame
         {
             if (ev == "systole")
             {
-                AudioSource oKSound = GameManager.instance.audioManager
+                AudioSource heartbeatSound = GameManager.instance.audioManager
                     .PlaySound("heartbeat_systole");
-                if (oKSound != null) oKSound.pitch = speed;
+                if (heartbeatSound != null) heartbeatSound.pitch = speed;
             }
 
             if (ev == "diastole")
             {
-                AudioSource oKSound = GameManager.instance.audioManager
+                AudioSource heartbeatSound = GameManager.instance.audioManager
                     .PlaySound("heartbeat_diastole");
-                if (oKSound != null) oKSound.pitch = speed;
+                if (heartbeatSound != null) heartbeatSound.pitch = speed;
             }
         }
 

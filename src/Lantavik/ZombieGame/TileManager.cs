@@ -114,13 +114,13 @@ namespace Lantavik.ZombieGame
             this.gamePlayStrategy = gamePlayStrategy;
             gameManager = gamePlayStrategy.gamePlayManager.gameManager;
 
-            int c = 0;
+            int tileIndex = 0;
 
             foreach (var tile in tiles)
             {
                 // The tile index is its position in the child order that tiles was filled in.
-                tile.InitializeGame(this, c);
-                c++;
+                tile.InitializeGame(this, tileIndex);
+                tileIndex++;
             }
 
             // Pieces still sliding from the last round are destroyed before both lists are

@@ -336,10 +336,10 @@ namespace Lantavik.ZombieGame
                 {
                     // The lerp factor is frame-time based, so the piece eases in and covers a
                     // fixed fraction of the remaining gap each frame; speed-up mode triples it.
-                    float time = Time.deltaTime * (movingToTileSpeed * (speedUpMode ? 3 * tileManager.gamePlayStrategy.GetTileMoveSpeed() : tileManager.gamePlayStrategy.GetTileMoveSpeed()));
+                    float lerpFactor = Time.deltaTime * (movingToTileSpeed * (speedUpMode ? 3 * tileManager.gamePlayStrategy.GetTileMoveSpeed() : tileManager.gamePlayStrategy.GetTileMoveSpeed()));
                     
-                    Vector2 newPosXY = Vector2.Lerp(new Vector2(transform.position.x, transform.position.y), new Vector2(movingToTile.transform.position.x, movingToTile.transform.position.y), time);
-                    float newPosZ = Mathf.Lerp(transform.position.z, movingToTile.transform.position.z, time);
+                    Vector2 newPosXY = Vector2.Lerp(new Vector2(transform.position.x, transform.position.y), new Vector2(movingToTile.transform.position.x, movingToTile.transform.position.y), lerpFactor);
+                    float newPosZ = Mathf.Lerp(transform.position.z, movingToTile.transform.position.z, lerpFactor);
                     // Distance is measured before the step, so the snap happens one frame after
                     // coming within movingToTileSnapDistance.
                     float distanceToTile = DistanceToTile(movingToTile);
