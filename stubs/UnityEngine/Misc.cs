@@ -1,6 +1,6 @@
 // Stand-ins for the rest of Unity that the game touches: sprites and their renderer, particle
 // systems, the device (Handheld), Application, WWW, Analytics, IMGUI buttons (GUILayout), the
-// editor attributes, and the Gizmos and Serialization names the scripts import. Device and
+// editor attributes, and the Serialization name the scripts import. Device and
 // outside-world effects print one line each instead.
 using System;
 using System.Collections.Generic;
@@ -208,16 +208,12 @@ namespace UnityEngine
         }
     }
 
-    public static class Gizmos
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Method | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute
     {
     }

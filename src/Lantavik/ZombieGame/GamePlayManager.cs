@@ -1,4 +1,3 @@
-using Lantavik;
 using UnityEngine;
 
 namespace Lantavik.ZombieGame {
@@ -72,7 +71,6 @@ namespace Lantavik.ZombieGame {
 			}
 		}
 
-		[HideInInspector]
 		private void InitializeScenery () {
 		}
 

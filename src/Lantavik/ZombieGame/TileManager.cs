@@ -5,7 +5,6 @@ using DG.Tweening;
 using Lantavik.ZombieGame;
 using RSG;
 using UnityEngine;
-using Gizmos = UnityEngine.Gizmos;
 
 namespace Lantavik.ZombieGame
 {
