@@ -245,7 +245,7 @@ public class AchievementsManager : MonoBehaviour
             {
                 // Only the value 1 counts as completed; any other stored int locks the
                 // achievement.
-                bool achValue = (PlayerPrefs.GetInt(prefsKey) == 1 ? true : false);
+                bool achValue = PlayerPrefs.GetInt(prefsKey) == 1;
                 if (achValue)
                 {
                     achItem.CompleteWithoutCheck();

@@ -63,7 +63,7 @@ namespace Lantavik.ZombieGame{
 			foreach(AchievementItem item in achievements){
 				// Created unparented, then attached with worldPositionStays false so the layout of
 				// the parent places it.
-				var visualAchievement = (GameObject)Instantiate(visualAchievementPrefab, new Vector3(visualAchievementsParent.position.x, visualAchievementsParent.position.y, 0), Quaternion.identity);
+				var visualAchievement = Instantiate(visualAchievementPrefab, new Vector3(visualAchievementsParent.position.x, visualAchievementsParent.position.y, 0), Quaternion.identity);
 				visualAchievement.GetComponent<AchievementVisualItem>().SetAchievementItem(item);			
 				// Items alternate walls by sort order: index 0, 2, 4 go on the right wall and 1,
 				// 3, 5 on the left.

@@ -179,10 +179,7 @@ public class Ads : MonoBehaviour
     {
         if (debug)
         {
-            string storeName = string.Empty;
-            storeName = "FB: ";
-
-            Debug.Log(storeName + msg);
+            Debug.Log("FB: " + msg);
         }
     }
 

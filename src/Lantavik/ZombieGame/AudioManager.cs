@@ -234,7 +234,7 @@ public class AudioManager : MonoBehaviour
 
     public void PlayThemeAndForget(string soundName)
     {
-        AudioManagerClip clip = this.PlayTheme(soundName);
+        this.PlayTheme(soundName);
     }
 
     public void StopTheme(string soundName)

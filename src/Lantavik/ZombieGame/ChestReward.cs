@@ -82,7 +82,7 @@ namespace Lantavik.ZombieGame{
 					string minutesText = timeDiff.Minutes > 9 ? timeDiff.Minutes.ToString() : "0"  + timeDiff.Minutes;
 					string secondsText = timeDiff.Seconds > 9 ? timeDiff.Seconds.ToString() : "0"  + timeDiff.Seconds;
 
-					timeRemainingText.text = hoursText + " : " + minutesText + " : " + secondsText + string.Empty;
+					timeRemainingText.text = hoursText + " : " + minutesText + " : " + secondsText;
 				}
 			}
 		}

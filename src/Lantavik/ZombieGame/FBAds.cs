@@ -79,11 +79,9 @@ namespace Lantavik.ZombieGame
             bannerAdLoaded = false;
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                string placementID = string.Empty;
-                
                 // The Android placement is used on iOS too, so both platforms load the same
                 // placement.
-                placementID = bannerPlacementAndroid;
+                string placementID = bannerPlacementAndroid;
 
                 if (placementID != string.Empty)
                 {
@@ -192,9 +190,7 @@ namespace Lantavik.ZombieGame
             rewardedVideoAvailable = false;
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                string placementID = string.Empty;
-                
-                placementID = rewardedVideoPlacementAndroid;
+                string placementID = rewardedVideoPlacementAndroid;
 
                 // An empty placement marks the load as not completed, so anything waiting on
                 // rewardedVideoLoadCompleted keeps waiting.
@@ -416,10 +412,8 @@ namespace Lantavik.ZombieGame
                     Debug.Log("Loading interstitial");
                 }
 
-                string placementID = string.Empty;
-                
                 // As with the other ads, the Android placement serves iOS as well.
-                placementID = interstitialPlacementAndroid;
+                string placementID = interstitialPlacementAndroid;
                 
 
                 if (placementID == string.Empty)
@@ -592,8 +586,6 @@ namespace Lantavik.ZombieGame
         static void OnFBInitComplete()
         {
             FB.ActivateApp();
-            // This message is built but never logged.
-            string message = string.Format("OnInitCompleteCalled IsLoggedIn='{0}' IsInitialized='{1}'", FB.IsLoggedIn, FB.IsInitialized);
 
             if (AccessToken.CurrentAccessToken != null)
                 Log("Social FB: " + AccessToken.CurrentAccessToken.ToString());

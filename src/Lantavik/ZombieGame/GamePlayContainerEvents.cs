@@ -10,18 +10,15 @@ namespace Lantavik.ZombieGame {
 			this.gamePlayManager = GamePlayManager.instance;
 		}
 		
-		// Method EventGameInitialized
 		public void EventGameInitialized () {
 			// Called by scene animation events, each moving the round on one stage.
 			this.gamePlayManager.InitializeGamePost ();
 		}
 
-		// Method EventGameStarted
 		public void EventGameStarted () {
 			this.gamePlayManager.StartGameReady ();
 		}
 
-		// Method EventGameEnded
 		public void EventGameEnded () {
 			this.gamePlayManager.EndGamePost ();
 		}

@@ -734,10 +734,9 @@ namespace Lantavik.ZombieGame
 			var tile = tileManager.GetRandomFreeTile();
 			if (tile != null)
 			{
-				var pieceItem = pieceItemSettings;
-				if (pieceItem != null)
+				if (pieceItemSettings != null)
 				{
-					return tile.SpawnTilePieceItem(pieceItem);
+					return tile.SpawnTilePieceItem(pieceItemSettings);
 				}
 			}
 

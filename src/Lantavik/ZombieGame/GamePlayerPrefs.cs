@@ -393,8 +393,7 @@ namespace Lantavik.ZombieGame
 			get
 			{
 				// Mathf.Max of an empty array returns 0, so with no unlocks the best avatar is 0.
-				int max = Mathf.Max(playerUnlockedAvatars.unlockedAvatars.ToArray());
-				return max;
+				return Mathf.Max(playerUnlockedAvatars.unlockedAvatars.ToArray());
 			}
 		}
 

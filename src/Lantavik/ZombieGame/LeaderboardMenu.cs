@@ -122,7 +122,7 @@ namespace Lantavik.ZombieGame{
 				}
 				string uname = scoreList[i-1].GetUserName();
 				double points = scoreList[i-1].GetValue();
-				var visualPosition = (GameObject)Instantiate(topPositionTextPrefab, new Vector3(positionsParent.position.x, positionsParent.position.y, 0), Quaternion.identity);
+				var visualPosition = Instantiate(topPositionTextPrefab, new Vector3(positionsParent.position.x, positionsParent.position.y, 0), Quaternion.identity);
 				visualPosition.GetComponent<UserTopPosition>().Initialize(i.ToString(), uname.ToUpper(), points, normal);	
 				visualPosition.transform.SetParent(positionsParent, false);
 			}

@@ -113,7 +113,7 @@ namespace Lantavik.ZombieGame
             Time.timeScale = 0;
 
             isOpen = true;
-            bgImage.gameObject.SetActive(isOpen);
+            bgImage.SetActive(isOpen);
 
             gameManager.audioManager.PlaySound("modalOpen");
 
@@ -135,7 +135,7 @@ namespace Lantavik.ZombieGame
             Time.timeScale = 1;
 
             isOpen = false;
-            bgImage.gameObject.SetActive(isOpen);
+            bgImage.SetActive(isOpen);
             scaleTween = popupRect.DOScale(Vector3.zero, time);
             scaleTween.OnComplete(() =>
             {

@@ -99,14 +99,14 @@ namespace Lantavik.ZombieGame
         /// </summary>
         public static Movement Random()
         {
-            string randomIndex = $"{UnityEngine.Random.Range(0, 4)}";
+            int randomIndex = UnityEngine.Random.Range(0, 4);
             
             switch (randomIndex) {
-                case "0":
+                case 0:
                     return Top();
-                case "1":
+                case 1:
                     return Bottom();
-                case "2":
+                case 2:
                     return Left();
                 default:
                     return Right();

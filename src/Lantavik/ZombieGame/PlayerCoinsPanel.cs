@@ -194,38 +194,36 @@ namespace Lantavik.ZombieGame
                     // as each coin lands.
                     if (amount > 0)
                     {
-                        PlayerCoinsPanelCoin coin;
-
                         // Bigger steps use lower coin types and longer pauses. The type also
                         // indexes coinSoundNames.
                         if (amount >= 100)
                         {
-                            coin = InstantiateNewCoin(0, amount);
+                            InstantiateNewCoin(0, amount);
                             yield return new WaitForSecondsRealtime(0.4f);
                         }
                         else if (amount >= 50)
                         {
-                            coin = InstantiateNewCoin(1, amount);
+                            InstantiateNewCoin(1, amount);
                             yield return new WaitForSecondsRealtime(0.3f);
                         }
                         else if (amount >= 10)
                         {
-                            coin = InstantiateNewCoin(2, amount);
+                            InstantiateNewCoin(2, amount);
                             yield return new WaitForSecondsRealtime(0.2f);
                         }
                         else if (amount >= 5)
                         {
-                            coin = InstantiateNewCoin(3, amount);
+                            InstantiateNewCoin(3, amount);
                             yield return new WaitForSecondsRealtime(0.15f);
                         }
                         else if (amount >= 2)
                         {
-                            coin = InstantiateNewCoin(4, amount);
+                            InstantiateNewCoin(4, amount);
                             yield return new WaitForSecondsRealtime(0.12f);
                         }
                         else
                         {
-                            coin = InstantiateNewCoin(5, amount);
+                            InstantiateNewCoin(5, amount);
                             yield return new WaitForSecondsRealtime(0.08f);
                         }
                     }

@@ -98,7 +98,7 @@ namespace Lantavik.ZombieGame
                 }
                 else
                 {
-                    multiCoinImage.gameObject.SetActive(false);
+                    multiCoinImage.SetActive(false);
                     container.transform.localScale = Vector3.one * 0.5f;
                 }
             }
@@ -125,7 +125,7 @@ namespace Lantavik.ZombieGame
 
             moveTween.OnComplete(() =>
             {
-                callback(this as PlayerCoinsPanelCoin);
+                callback(this);
                 Destroy(this.gameObject);
             });
 
@@ -148,13 +148,13 @@ namespace Lantavik.ZombieGame
                 if (moveTween.position / duration > 0.5f && !midArrivedDone)
                 {
                     midArrivedDone = true;
-                    midCallback(this as PlayerCoinsPanelCoin);
+                    midCallback(this);
                 }
 
                 if (moveTween.position / duration > 0.8f && !almostArrivedDone)
                 {
                     almostArrivedDone = true;
-                    almostCallback(this as PlayerCoinsPanelCoin);
+                    almostCallback(this);
                 }
             });
 

@@ -95,7 +95,7 @@ namespace Lantavik.ZombieGame
             }
             
             tileManager.gameManager.DebugWarn(
-                    $"No tilePieceItemScriptableObject provided"
+                    "No tilePieceItemScriptableObject provided"
                 );
 
             return null;
@@ -244,7 +244,6 @@ namespace Lantavik.ZombieGame
         {
             // The scale is stored before being zeroed so StartGameReady can grow the tile back to
             // it.
-            originalLocalScale = new Vector3();
             originalLocalScale = transform.localScale;
             transform.localScale = Vector3.zero;
         }

@@ -152,7 +152,6 @@ namespace Lantavik.ZombieGame
 
         public void StartGame()
         {
-            originalLocalScale = new Vector3();
             originalLocalScale = tilesContainerTransform.localScale;
             tilesContainerTransform.localScale = Vector3.zero;
 

@@ -307,7 +307,7 @@ namespace Lantavik.ZombieGame
         /// </summary>
         public void CompleteMoveToTile()
         {
-            if ((bool)movingToTile)
+            if (movingToTile)
             {
                 tileManager.OnMoveTilePieceItemComplete(this, movingToTile);
                 SetTile(movingToTile);

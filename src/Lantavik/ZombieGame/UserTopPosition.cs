@@ -26,7 +26,7 @@ namespace Lantavik.ZombieGame{
 		public void Initialize(string position, string name, double points, bool isNormalMode = true){
 			// Empty name or zero points blanks the rank, so rows without a score show nothing at
 			// all.
-			userName.text = name == string.Empty ? string.Empty : name;
+			userName.text = name;
 			// Zero points are shown as blank rather than "0".
 			userPoints.text = points == 0 ? string.Empty : points.ToString();
 			userPoints.color = isNormalMode ? normalModeColor : survivalModeColor; 
